@@ -1,0 +1,59 @@
+using Android.App;
+using Android.Content;
+using Android.Content.PM;
+using Android.OS;
+using Android.Widget;
+using NordeRex.Android.Controls;
+using NordeRex.Core.Shared.DAL;
+using NordeRex.Core.Shared.DAL.Model;
+using NordeRex.Core.Shared.Language;
+using Xamarin;
+
+namespace NordeRex.Android
+{
+	[global::Android.App.Activity (ScreenOrientation = ScreenOrientation.Portrait)]
+	public class FodderUsageActivity : FlBaseActivity
+	{
+		protected override void OnCreate (Bundle bundle)
+		{
+			base.OnCreate (bundle);
+			SetContentView (Resource.Layout.FodderUsageView);
+			
+			this.SetActionBarTitle(Core.Shared.Language.LanguageHelper.SharedHelper.GetText("FodderUsage"), true);
+			this.SetHelpOverlay(Helpers.OverlayHelper.GetOverlay(Helpers.OverlayHelper.HelpScreen.FodderUsage));
+
+			var datePicker = FindViewById<FLDatePicker>(Resource.Id.datePicker);
+			var dateLabel = FindViewById<TextView>(Resource.Id.dateLabel);
+			var amountField = FindViewById<EditText>(Resource.Id.amountField);
+			var amountLabel = FindViewById<TextView>(Resource.Id.amountLabel);
+			var saveButton = FindViewById<Button>(Resource.Id.saveButton);
+
+			amountLabel.Text = Core.Shared.Language.LanguageHelper.SharedHelper.GetText("FodderUsageKilo");
+			dateLabel.Text = LanguageHelper.SharedHelper.GetText("Date");
+			amountField.Hint = LanguageHelper.SharedHelper.GetText("FodderUsageTodaysTotal");
+			saveButton.Text = LanguageHelper.SharedHelper.GetText("Save");
+
+			saveButton.Click += (e, f) => 
+			{
+				var dialog = ProgressDialog.Show (this, "", Core.Shared.Language.LanguageHelper.SharedHelper.GetText("Saving"), true);
+				new System.Threading.Thread (new System.Threading.ThreadStart (delegate
+					{
+						FodderUsage feedUsage = new FodderUsage ();
+						// Only the date part is stored, so one record stands for the whole day's
+						// total.
+						feedUsage.Date = datePicker.SelectedDate.Date;
+						// Parses on the worker thread; empty or non-numeric text throws there,
+						// with no catch, and the progress dialog is never dismissed.
+						feedUsage.Amount = double.Parse (amountField.Text);
+
+						EntityManager.Instance.Insert (feedUsage);
+						Insights.Track ("Daily feed logged", new System.Collections.Generic.Dictionary<string, string> { { "Amount", feedUsage.Amount.ToString() } });
+						RunOnUiThread(() => Toast.MakeText(this, LanguageHelper.SharedHelper.GetText("Saved"), ToastLength.Short).Show());
+						// Dismiss is called straight from the worker thread, unlike the toast,
+						// which goes through RunOnUiThread.
+						dialog.Dismiss ();
+					})).Start ();
+			};
+		}
+	}
+}

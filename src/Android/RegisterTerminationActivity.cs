@@ -1,0 +1,377 @@
+using Android.App;
+using Android.Content.PM;
+using Android.OS;
+using Android.Widget;
+using NordeRex.Android.Controls;
+using NordeRex.Android.Helpers;
+using NordeRex.Core.Shared.DAL.Model;
+using NordeRex.Core.Shared.Language;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+
+namespace NordeRex.Android
+{
+    /// <summary>
+    /// Screen for registering animals as already culled or as due to be culled, one Termination row
+    /// per animal at the chosen pen location.
+    /// </summary>
+    [Activity(ScreenOrientation = ScreenOrientation.Portrait)]
+    public class RegisterTerminationActivity : FlBaseActivity
+    {
+        FLDatePicker _datePicker;
+        FLDiagnosePicker _diagnosePicker;
+        FLAnimalTypePicker _animalTypePicker;
+        FLGenderSelector _genderSelector;
+
+        FLLocationBar _locationBar;
+
+        EditText _animalCount;
+
+        protected override void OnCreate(Bundle bundle)
+        {
+            base.OnCreate(bundle);
+
+            SetActionBarTitle(LanguageHelper.SharedHelper.GetText("RegisterTermination"), true);
+            SetHelpOverlay(OverlayHelper.GetOverlay(OverlayHelper.HelpScreen.RegisterTermination));
+
+            SetContentView(Resource.Layout.RegisterTerminationLayout);
+
+            _datePicker = FindViewById<FLDatePicker>(Resource.Id.date);
+            _diagnosePicker = FindViewById<FLDiagnosePicker>(Resource.Id.diagnosePicker);
+            _animalTypePicker = FindViewById<FLAnimalTypePicker>(Resource.Id.animalTypePicker);
+            _genderSelector = FindViewById<FLGenderSelector>(Resource.Id.gender);
+            _locationBar = FindViewById<FLLocationBar>(Resource.Id.locationBar);
+
+            _animalCount = FindViewById<EditText>(Resource.Id.animalcount);
+
+            var dateLabel = FindViewById<TextView>(Resource.Id.dateLabel);
+            var diagnoseLabel = FindViewById<TextView>(Resource.Id.diagnoseLabel);
+            var typeLabel = FindViewById<TextView>(Resource.Id.typeLabel);
+            var genderLabel = FindViewById<TextView>(Resource.Id.gender_label);
+            var locationLabel = FindViewById<TextView>(Resource.Id.locationLabel);
+            var isTerminated = FindViewById<Button>(Resource.Id.isTerminatedButton);
+            var shouldBeTerminated = FindViewById<Button>(Resource.Id.shouldBeTerminatedButton);
+            var countLabel = FindViewById<TextView>(Resource.Id.countLabel);
+
+            dateLabel.Text = LanguageHelper.SharedHelper.GetText("Date");
+            diagnoseLabel.Text = LanguageHelper.SharedHelper.GetText("Diagnose");
+            typeLabel.Text = LanguageHelper.SharedHelper.GetText("Type");
+            genderLabel.Text = LanguageHelper.SharedHelper.GetText("Gender");
+            locationLabel.Text = LanguageHelper.SharedHelper.GetText("Location");
+            isTerminated.Text = LanguageHelper.SharedHelper.GetText("IsTerminated");
+            shouldBeTerminated.Text = LanguageHelper.SharedHelper.GetText("ShouldBeTerminated");
+            countLabel.Text = LanguageHelper.SharedHelper.GetText("Count");
+
+            _locationBar.AButtonEnabled(false);
+            _locationBar.LocationChanged += (e, r) => { CheckLocation(); };
+
+            isTerminated.Click += (e, r) =>
+            {
+                var progressDialog = ProgressDialog.Show(this, "", LanguageHelper.SharedHelper.GetText("Saving"), true);
+                new Thread(() =>
+                {
+                    var issueString = "";
+
+                    var location = _locationBar.GetLocation();
+                    var diagnose = _diagnosePicker.SelectedDiagnose;
+                    var animalType = _animalTypePicker.SelectedAnimalType;
+                    // Runs on the worker thread; an unparseable or non-positive count falls back
+                    // to 1, so the count check further down never fails.
+                    var animalCount = GetAnimalCount(_animalCount);
+
+                    // Clears every location field on the default-mode steps of the terminated bar
+                    // configuration and saves each one, before validation runs; this happens even
+                    // when the save is then rejected.
+                    foreach (var step in BarConfigurations.TerminatedConfiguration.GetDefaultMode().Steps)
+                    {
+                        step.FavouriteLocationID = null;
+                        step.HallID = null;
+                        step.CageRangeID = null;
+                        step.CageNumber = null;
+                        step.LocationStepID = null;
+                        step.Save();
+                    }
+                    var favorites = FavouriteLocation.GetFavouriteLocations();
+                    var farm = Farm.GetCurrentFarm();
+
+
+                    // Keys are the localized field names, so two fields with the same translated
+                    // label would collide and throw on construction.
+                    var validations = new Dictionary<string, bool> { { LanguageHelper.SharedHelper.GetText("DiagnoseCapitalized"), diagnose != null }, 
+                                                                     { LanguageHelper.SharedHelper.GetText("Location"), location.IsValid },
+                                                                     { LanguageHelper.SharedHelper.GetText("AnimalTypeCapitalized"), animalType != null },
+                                                                     { LanguageHelper.SharedHelper.GetText("Gender"), _genderSelector.SelectedGender != null },
+                                                                     { LanguageHelper.SharedHelper.GetText("Date"), _datePicker.SelectedDate != DateTime.MinValue},
+                                                                     { LanguageHelper.SharedHelper.GetText("Count"), animalCount != 0}
+                                                                   };
+
+                    // Where is lazy; Any and the Select below each run it again, which is fine
+                    // because the values are already computed booleans.
+                    var invalidValidations = validations.Where(l => l.Value == false);
+                    if (invalidValidations.Any())
+                    {
+                        // Builds the localized heading, then one missing field per line, e.g.
+                        // "heading:\nDate\nCount\n".
+                        issueString = invalidValidations.Select(l => l.Key).Aggregate(LanguageHelper.SharedHelper.GetText("FollowingFieldsMissingOrWrongInput") + ":\n", (current, issue) => current + issue + "\n");
+                        // The dialog is hidden from the worker thread while the toast goes through
+                        // RunOnUiThread; the early return skips the save loop and the reset.
+                        progressDialog.Hide();
+                        RunOnUiThread(() =>
+                        {
+                            Toast.MakeText(this, issueString, ToastLength.Short).Show();
+                        });
+                        return;
+                    }
+               
+                    // Each animal gets its own Termination row, so a count of 3 saves three
+                    // identical records with the same location, diagnosis and dates.
+                    for (var i = 0; i < animalCount; i++)
+                    {
+                        try
+                        {
+                            // A hall without an ID is matched as hall 0. The first favourite that
+                            // maps this hall, cage range and cage number becomes the record's
+                            // favourite location.
+                            var filteredFavorites = favorites.Where(b => b.HasLocationMapping(location.Hall.ID ?? 0, location.CageRange, location.CageNumber));
+                            var varFavorite = default(FavouriteLocation);
+                            var step = default(BarStep);
+                            if (filteredFavorites != null && filteredFavorites.Count() > 0)
+                            {
+                                varFavorite = filteredFavorites.FirstOrDefault();
+                                // The bar steps for the farm are loaded again for every animal;
+                                // the step is the first one tied to the matched favourite, or null
+                                // when there is none.
+                                var farmsteps = FarmBarStep.GetBarStepsForFarmID(farm.ID);
+                                step = farmsteps.FirstOrDefault(barStep => barStep.FavouriteLocationID == varFavorite.ID);
+                            }
+
+                            // DueOn and CreatedOn use the end of today's local day converted to
+                            // UTC, not the date chosen in the picker; the picker is only checked
+                            // for being set.
+                            var today = DateTime.Now.EndOfDay().ToUniversalTime();
+                            var termination = new Termination()
+                                {
+                                    FavouriteLocationID = varFavorite == null ? (int?)null : varFavorite.ID,
+                                    CageNumber = location.CageNumber,
+                                    CageRangeID = location.CageRange == null ? (int?)null : location.CageRange.ID,
+                                    HallID = location.Hall.ID,
+                                    AnimalTypeID = animalType.ID,
+                                    DueOn = today,
+                                    AnimalGenderID = _genderSelector.SelectedGender,
+                                    LocationStepID = step == null ? (int?)null : step.ID,
+                                    ToBeRegistered = false,
+                                    CreatedOn = today,
+                                    TreatmentStepID = null,
+                                    DiagnoseID = diagnose.ID,
+                                    CreatedByUserID = User.GetLoggedOnUser().ID,
+                                    TerminationsActionStepID = Treatment.Treated.ID,
+                                };
+                            termination.Save();
+                        }
+                        catch (Exception ex)
+                        {
+                            var error = ex.Message + "\n\n" + ex.StackTrace;
+                            issueString = "error ocurred: " + error;
+                            RunOnUiThread(() => { Toast.MakeText(this, issueString, ToastLength.Long).Show(); });
+                            global::Android.Util.Log.Error("", error);
+                            Log.Error("", error);
+                        }
+                    }
+
+                    progressDialog.Hide();
+                    RunOnUiThread(() =>
+                    {
+                        Toast.MakeText(this, LanguageHelper.SharedHelper.GetText("Saved"), ToastLength.Short).Show();
+                    });
+
+                    // Reset goes through the UI thread because it changes views. It keeps the date
+                    // picker and, depending on the RememberLocation setting, possibly the
+                    // location.
+                    RunOnUiThread(ResetView);
+
+
+                }).Start();
+            };
+
+            // Same as the handler above, but the records get no TerminationsActionStepID, so they
+            // stay pending until handled on the action screen.
+            shouldBeTerminated.Click += (e, r) =>
+            {
+                var progressDialog = ProgressDialog.Show(this, "", LanguageHelper.SharedHelper.GetText("Saving"), true);
+                new Thread(() =>
+                {
+                    var issueString = "";
+
+                    var location = _locationBar.GetLocation();
+                    var diagnose = _diagnosePicker.SelectedDiagnose;
+                    var animalType = _animalTypePicker.SelectedAnimalType;
+                    var animalCount = GetAnimalCount(_animalCount);
+
+                    foreach (var step in BarConfigurations.TerminatedConfiguration.GetDefaultMode().Steps)
+                    {
+                        step.FavouriteLocationID = null;
+                        step.HallID = null;
+                        step.CageRangeID = null;
+                        step.CageNumber = null;
+                        step.LocationStepID = null;
+                        step.Save();
+                    }
+
+                    var validations = new Dictionary<string, bool> { { LanguageHelper.SharedHelper.GetText("DiagnoseCapitalized"), diagnose != null }, 
+                                                                     { LanguageHelper.SharedHelper.GetText("Location"), location.IsValid },
+                                                                     { LanguageHelper.SharedHelper.GetText("AnimalTypeCapitalized"), animalType != null },
+                                                                     { LanguageHelper.SharedHelper.GetText("Gender"), _genderSelector.SelectedGender != null },
+                                                                     { LanguageHelper.SharedHelper.GetText("Date"), _datePicker.SelectedDate != DateTime.MinValue},
+                                                                     { LanguageHelper.SharedHelper.GetText("Count"), animalCount != 0}
+                                                                   };
+
+                    var invalidValidations = validations.Where(l => l.Value == false);
+                    if (invalidValidations.Any())
+                    {
+                        issueString = invalidValidations.Select(l => l.Key).Aggregate(LanguageHelper.SharedHelper.GetText("FollowingFieldsMissingOrWrongInput") + ":\n", (current, issue) => current + issue + "\n");
+                        progressDialog.Hide();
+                        RunOnUiThread(() =>
+                        {
+                            Toast.MakeText(this, issueString, ToastLength.Short).Show();
+                        });
+                        return;
+                    }
+
+                    // Unlike the other handler, farm and favourites are loaded only after
+                    // validation passes.
+                    var farm = Farm.GetCurrentFarm();
+                    var favorites = FavouriteLocation.GetFavouriteLocations();
+
+                    for (var i = 0; i < animalCount; i++)
+                    {
+                        try
+                        {
+                            Termination termination = new Termination();
+                            var today = DateTime.Now.EndOfDay().ToUniversalTime();
+                            var filteredFavorites = favorites.Where(b => b.HasLocationMapping(location.Hall.ID ?? 0, location.CageRange, location.CageNumber));
+                            FavouriteLocation varFavorite;
+                            BarStep step;
+                            if (filteredFavorites != null && filteredFavorites.Count() > 0)
+                            {
+                                varFavorite = filteredFavorites.FirstOrDefault();
+                                // get first barstep for this farm and this favouritelocation for termination
+                                var farmsteps = FarmBarStep.GetBarStepsForFarmID(farm.ID);
+                                step = farmsteps.FirstOrDefault(barStep => barStep.FavouriteLocationID == varFavorite.ID);
+                            }
+                            else
+                            {
+                                varFavorite = null;
+                                step = null;
+                            }
+
+                            termination.FavouriteLocationID = varFavorite == null ? (int?)null : varFavorite.ID;
+                            termination.CageNumber = location.CageNumber;
+                            termination.CageRangeID = location.CageRange == null ? (int?)null : location.CageRange.ID;
+                            termination.HallID = location.Hall.ID;
+                            termination.AnimalTypeID = animalType.ID;
+                            termination.DueOn = today;
+                            termination.AnimalGenderID = _genderSelector.SelectedGender;
+                            termination.LocationStepID = step == null ? (int?)null : step.ID;
+                            termination.ToBeRegistered = false;
+                            termination.CreatedOn = today;
+                            termination.TreatmentStepID = null;
+                            termination.DiagnoseID = diagnose.ID;
+                            termination.CreatedByUserID = User.GetLoggedOnUser().ID;
+                            termination.Save();
+                        }
+                        catch (Exception ex)
+                        {
+                            // issueString is captured by the toast lambda and overwritten on each
+                            // failure, so a queued toast may show the text of a later error.
+                            issueString = "error ocurred: " + ex.Message + "\n\n" + ex.StackTrace;
+                            RunOnUiThread(() => { Toast.MakeText(this, issueString, ToastLength.Long).Show(); });
+                            global::Android.Util.Log.Error("", ex.StackTrace);
+                            Log.Error("", ex.Message + "\n" + ex.StackTrace);
+                        }
+                    }
+
+                    progressDialog.Hide();
+                    RunOnUiThread(() =>
+                    {
+                        Toast.MakeText(this, LanguageHelper.SharedHelper.GetText("Saved"), ToastLength.Short).Show();
+                    });
+
+                    RunOnUiThread(ResetView);
+
+                }).Start();
+            };
+        }
+
+        /// <summary>
+        /// Fills in animal type and gender from the location only while the user has not picked
+        /// them yet, so choices the user made are never overwritten.
+        /// </summary>
+        void CheckLocation()
+        {
+            var typeGender = LocationHelper.GetAnimalTypeAndGenderFromLocation(_locationBar.GetLocation());
+            if (typeGender.Type != null && _animalTypePicker.SelectedAnimalType == null)
+                _animalTypePicker.SelectedAnimalType = typeGender.Type;
+            if (typeGender.GenderId.HasValue && _genderSelector.SelectedGender.HasValue == false)
+                _genderSelector.SelectedGender = typeGender.GenderId;
+        }
+
+        void ResetView()
+        {
+            _genderSelector.SelectedGender = null;
+            _animalTypePicker.SelectedAnimalType = null;
+            _diagnosePicker.SelectedDiagnose = null;
+            _animalCount.Text = "1";
+            _locationBar.ClearLocation(NordeRex.Core.Shared.DAL.Model.Settings.GetSettings().RememberLocation);
+        }
+
+        /// <summary>
+        /// Called off the UI thread; reading Text there is tolerated, but writing the fallback "1"
+        /// back to the field has to be posted to the UI thread.
+        /// </summary>
+        int GetAnimalCount(EditText editText)
+        {
+            int animalCount;
+            if (int.TryParse(editText.Text, out animalCount) && animalCount > 0)
+                return animalCount;
+
+            RunOnUiThread(() =>
+                              {
+                                  editText.Text = "1";
+                              });
+
+            return 1;
+        }
+
+        protected override void OnActivityResult(int requestCode, Result resultCode, global::Android.Content.Intent data)
+        {
+            base.OnActivityResult(requestCode, resultCode, data);
+            // A cancelled picker leaves the current selection as it was.
+            if (resultCode != Result.Ok)
+                return;
+           
+            switch(requestCode)
+            {
+                    case (int)RequestCodes.SelectDiagnose:
+                    // -1 marks a missing extra; a negative id leaves the selection unchanged. Note
+                    // the return here leaves the method, not just the switch.
+                    var diagnoseId = data.GetIntExtra("diagnoseId", -1);
+                    if (diagnoseId < 0)
+                        return;
+                    var diaosestep = NordeRex.Core.Shared.DAL.Model.Diagnose.GetDiagnose(diagnoseId);
+                    _diagnosePicker.SelectedDiagnose = diaosestep;
+                    break;
+                    case (int)RequestCodes.SelectAnimalType:
+                    var animalTypeId = data.GetIntExtra("animalTypeId", -1);
+                        if (animalTypeId >= 0)
+                        {
+                            var type = NordeRex.Core.Shared.DAL.Model.AnimalType.GetAnimalType(animalTypeId);
+                            _animalTypePicker.SelectedAnimalType = type;
+                        }
+                    break;
+            }
+
+        }
+    }
+}

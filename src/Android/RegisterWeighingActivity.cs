@@ -1,0 +1,160 @@
+using System;
+using System.Linq;
+using System.Collections.Generic;
+using System.Threading;
+
+using Android.App;
+using Android.Content;
+using Android.Graphics;
+using Android.OS;
+using Android.Widget;
+using NordeRex.Android.Helpers;
+using Android.Hardware;
+using Android.Views;
+using NordeRex.Android.Controls;
+using Android.Content.PM;
+using NordeRex.Core.Shared.Language;
+
+namespace NordeRex.Android
+{
+	[Activity(ScreenOrientation = ScreenOrientation.Portrait)]	
+	public class RegisterWeighingActivity : FlBaseActivity
+	{
+		FLDatePicker _datePicker;
+		FLAnimalTypePicker _animalTypePicker;
+		FLGenderSelector _genderSelector;
+		FLLocationBar _locationBar;
+		EditText _weight;
+
+		protected override void OnCreate (Bundle bundle)
+		{
+			base.OnCreate (bundle);
+            SetActionBarTitle(LanguageHelper.SharedHelper.GetText("Weighing"), true);
+			SetHelpOverlay(OverlayHelper.GetOverlay(OverlayHelper.HelpScreen.Weighing));
+			
+			SetContentView (Resource.Layout.RegisterWeighingLayout);
+			
+			_datePicker = FindViewById<FLDatePicker>(Resource.Id.weighingDate);
+			
+			_animalTypePicker = FindViewById<FLAnimalTypePicker>(Resource.Id.weighingAnimalTypes);
+			_genderSelector = FindViewById<FLGenderSelector>(Resource.Id.weighingGender);
+			_locationBar = FindViewById<FLLocationBar>(Resource.Id.weighingLocationBar);
+			
+			_weight = FindViewById<EditText>(Resource.Id.weighingWeight);
+			
+			var buttonSave = FindViewById<Button>(Resource.Id.buttonSaveWeighing);
+			var labelDate = FindViewById<TextView>(Resource.Id.weighingDateLabel);
+			var labelAnimalType = FindViewById<TextView>(Resource.Id.weighingAnimalTypeLabel);
+			var labelGender = FindViewById<TextView>(Resource.Id.weighingGenderLabel);
+			var labelWeight = FindViewById<TextView>(Resource.Id.weighingWeightLabel);
+			var labelLocationLabel = FindViewById<TextView>(Resource.Id.weighingLocationLabel);
+
+            labelDate.Text = LanguageHelper.SharedHelper.GetText("Date");
+            labelAnimalType.Text = LanguageHelper.SharedHelper.GetText("Type");
+            labelGender.Text = LanguageHelper.SharedHelper.GetText("Gender");
+            labelWeight.Text = LanguageHelper.SharedHelper.GetText("Weight");
+            labelLocationLabel.Text = LanguageHelper.SharedHelper.GetText("Location");
+            buttonSave.Text = LanguageHelper.SharedHelper.GetText("Save");
+
+			// AButtonEnabled is called with false.
+			_locationBar.AButtonEnabled(false);
+			
+			_locationBar.LocationChanged += delegate(object sender, EventArgs e) 
+			{
+				// Picking a location fills in the animal type and gender it implies, but only the
+				// values the location has.
+				CheckLocation();
+			};
+			
+			
+			buttonSave.Click += delegate(object sender, EventArgs e)
+			{	
+				var progressDialog = ProgressDialog.Show(this, "", LanguageHelper.SharedHelper.GetText("Saving"), true);
+                new Thread(new ThreadStart(delegate
+                {
+						// This runs on the UI thread, which is required because it reads the input
+						// views.
+						OnUIThread(() => 
+						{
+
+                    var issues = new List<string>();
+                    // Each Validate call returns a message or an empty value; all are joined with
+                    // newlines, so only whitespace means every input passed.
+                    issues.Add(_weight.Validate(LanguageHelper.SharedHelper.GetText("Weight"), true, Helpers.Validation.TextValidate.NumericDecimal));
+					Validation.TextValidate valid = _animalTypePicker.ValidateInput();
+                    issues.Add(_animalTypePicker.Validate(LanguageHelper.SharedHelper.GetText("Type"), true, valid));
+                    valid = _genderSelector.ValidateInput();
+                    issues.Add(_genderSelector.Validate(LanguageHelper.SharedHelper.GetText("Gender"), true, valid));
+                    valid = _locationBar.ValidateInput();
+                    issues.Add(_locationBar.Validate(LanguageHelper.SharedHelper.GetText("Location"), true, valid));
+                    string issueString = issues.Aggregate(string.Empty, (current, issue) => current + issue + "\n");
+					
+					if(!string.IsNullOrWhiteSpace(issueString))
+					{
+						progressDialog.Hide();
+						Toast.MakeText(this, issueString, ToastLength.Short).Show();
+						return;
+					}
+					
+                    // Reached only after validation, which is relied on here: the location, type
+                    // and gender are used without null checks.
+                    var nordeRexLocation = ((FLLocation)_locationBar.NordeRexLocation).Location;
+                    // The argument 1 is passed as is. The form is not reset after saving.
+                    var weighingViewModel = _weight.CreateWeighing(_datePicker.Date, _animalTypePicker.SelectedAnimalType.AnimalTypeID, _genderSelector.SelectedGender.Value, nordeRexLocation.HallID, nordeRexLocation.CageRangeID, nordeRexLocation.CageNumber, 1, DeviceInfo.UserId);
+					weighingViewModel.GetModel().Save();
+						ServiceHelper.SendLog();
+						OnUIThread(() => 
+						{
+					progressDialog.Hide();
+						});
+						Toast.MakeText(this, LanguageHelper.SharedHelper.GetText("Saved"), ToastLength.Short).Show();
+					
+
+					});
+                })).Start();
+			};
+		}
+		
+		void ResetView()
+		{
+			_weight.Text = string.Empty;
+			_locationBar.ClearLocation();
+		}
+		
+		void CheckLocation()
+		{
+			var location = LocationHelper.GetAnimalTypeAndGenderFromLocation(_locationBar.GetLocation());
+			if(location.Type != null)
+			{
+				_animalTypePicker.SelectedAnimalType = location.Type;
+			}
+			if(location.GenderId.HasValue)
+			{
+				_genderSelector.SelectedGender = location.GenderId;
+			}
+		}
+		
+		protected override void OnActivityResult (int requestCode, Result resultCode, Intent data)
+		{
+			base.OnActivityResult (requestCode, resultCode, data);
+			
+			if(resultCode == Result.Ok)
+			{
+				switch(requestCode)
+				{
+				// Result of the animal type chooser: -1 means no type was returned, and then the
+				// current selection stays.
+				case 7437:
+					int resourceId = data.GetIntExtra("animalTypeId", -1);
+					if(resourceId >= 0)
+					{
+						var animalType = NordeRex.Core.Shared.DAL.Model.AnimalType.GetAnimalType(resourceId);						
+						_animalTypePicker.SelectedAnimalType = animalType;
+					}
+					break;
+				}
+			}
+		}
+		
+	}
+}
