@@ -85,12 +85,11 @@ namespace NordeRex.Core.Shared.DAL
         {
             get
             {
-                // The connection is opened lazily on first use; serialized mode is configured
-                // before it is opened so SQLite allows this one connection to be shared across
+                // The connection is opened lazily on first use, in serialized (full mutex) mode,
+                // sqlite-net's default, so SQLite allows this one connection to be shared across
                 // threads.
                 if (this._db == null)
                 {
-                    SQLite3.Config(SQLite3.ConfigOption.Serialized);
                     this._db = new SQLiteConnection(this.DbPath, false);
                 }
 

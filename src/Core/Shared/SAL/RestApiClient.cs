@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Threading;
 using System.Threading.Tasks;
 using RestSharp;
+using RestSharp.Authenticators;
 
 namespace NordeRex.Core.Shared.SAL
 {

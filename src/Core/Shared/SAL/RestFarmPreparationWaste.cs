@@ -1,6 +1,5 @@
 using System;
 
-using NordeRex.Core.Modules.Common;
 using NordeRex.Core.Shared.DAL.Model;
 using NordeRex.Core.Shared.SAL;
 using RestSharp;

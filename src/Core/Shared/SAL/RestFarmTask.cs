@@ -1,4 +1,3 @@
-using NordeRex.Core.Modules.Common;
 using NordeRex.Core.Shared.DAL.Model;
 using NordeRex.Core.Shared.SAL;
 using RestSharp;

@@ -15,14 +15,15 @@ namespace NordeRex.Core.Shared.DAL.Model
         public bool IsUpToDate { get; set; }
 
         /// <summary>
-        /// Sends the app platform with the API major and minor from ApiVersion, for example Android
+        /// Sends the app platform with the API major, minor and build from ApiVersion, for example Android
         /// with 2.0.
         /// </summary>
         public static Version CheckVersion()
         {
             return SAL.RestVersion.CheckVersion((int)VersionEnum.Android,
                                                 Version.ApiVersion().Major,
-                                                Version.ApiVersion().Minor);
+                                                Version.ApiVersion().Minor,
+                                                Version.ApiVersion().Build);
         }
 
         public enum VersionEnum

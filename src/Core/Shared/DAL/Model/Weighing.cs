@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using NordeRex.Core.Shared.Language.LanguageHelper;
+using NordeRex.Core.Shared.Language;
 using SQLite;
 using NordeRex.Core.Shared.SAL;
 
