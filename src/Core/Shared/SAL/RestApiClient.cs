@@ -48,7 +48,8 @@ namespace NordeRex.Core.Shared.SAL
 		{
 			// Replaces the whole client, which drops any authenticator set earlier. Call
 			// SetCredentials again after this. The timeout is 30000 ms, which is 30 s.
-			_client = new RestClient(ApiEndpoints[configuration]) { Timeout = 30000 };
+			// NORDEREX_API_URL, when set, replaces the table's address.
+			_client = new RestClient(Environment.GetEnvironmentVariable("NORDEREX_API_URL") ?? ApiEndpoints[configuration]) { Timeout = 30000 };
 		}
 	    public static string GetHostname()
 	    {
