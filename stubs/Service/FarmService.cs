@@ -81,7 +81,7 @@ namespace NordeRex.Service
                 response.StatusCode = refused.Status;
                 if (refused.Status == 401)
                     response.AddHeader("WWW-Authenticate", "Basic realm=\"NordeRex\"");
-                result = new byte[0];
+                result = new byte[0]; // an empty body: DownloadData hands the body on whatever the status
             }
             catch (Exception exception)
             {
@@ -90,7 +90,8 @@ namespace NordeRex.Service
             }
             Log?.WriteLine("{0} {1} -> {2}", context.Request.HttpMethod, context.Request.Url.PathAndQuery, response.StatusCode);
             var bytes = result as byte[] ?? Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(result, Json));
-            response.ContentType = result is byte[] ? "image/png" : "application/json";
+            if (bytes.Length > 0)
+                response.ContentType = result is byte[] ? "image/png" : "application/json";
             response.ContentLength64 = bytes.Length;
             response.OutputStream.Write(bytes, 0, bytes.Length);
             response.Close();
