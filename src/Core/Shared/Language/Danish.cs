@@ -19,8 +19,10 @@ namespace NordeRex.Core.Shared.Language
                 // must therefore have a distinct value.
                 var d = new Dictionary<string, string>();
                 d.Add(AboutAmount, "ca. mængde");
+                d.Add(AfterTerminationTreatmentCantBeComplete, "Behandlingen kan ikke afsluttes, når dyret er aflivet");
                 d.Add(All, "Alle");
                 d.Add(Amount, "Mængde");
+                d.Add(AnimalTypeCapitalized, "Dyretype");
                 d.Add(AssignedTo, "Udføres af");
                 d.Add(BarcodeNotValid, "Stregkode ikke gyldig");
                 d.Add(Cage, "Bur");
@@ -46,6 +48,7 @@ namespace NordeRex.Core.Shared.Language
                 // The value here is the key constant itself, so the shown text is whatever string
                 // the Diagnose constant holds.
                 d.Add(Diagnose, Diagnose);
+                d.Add(DiagnoseCapitalized, "Diagnose");
                 d.Add(Done, "Færdig");
                 d.Add(DownloadingData, "Henter data...");
                 d.Add(DownloadingStatistics, "Henter statistik...");
@@ -63,6 +66,7 @@ namespace NordeRex.Core.Shared.Language
                 d.Add(FodderUsage, "Foderforbrug");
                 d.Add(FodderUsageKilo, "Kg");
                 d.Add(FodderUsageTodaysTotal, "Dagens samlede forbrug");
+                d.Add(FollowingFieldsMissingOrWrongInput, "Følgende felter mangler eller er forkerte");
                 d.Add(Gender, "Køn");
                 d.Add(GetStatistics, "Hent statistik");
                 d.Add(Hall, "Hal");
@@ -87,6 +91,7 @@ namespace NordeRex.Core.Shared.Language
                 d.Add(LoggingIn, "Logger ind...");
                 d.Add(Login, "login");
                 d.Add(LoginChrNumber, "CHR nr.");
+                d.Add(LoginDataError, "Farmens data kunne ikke hentes, prøv igen");
                 d.Add(LoginError, "Kontrollér dine login oplysninger og prøv igen");
                 d.Add(LoginInfoText, "Har du ikke allerede modtaget reg.nr., brugernavn og adgangskode skal du spørge din NordeRex administrator");
                 d.Add(LoginOfflineError, "Du skal være online for at logge ind første gang");
@@ -97,8 +102,10 @@ namespace NordeRex.Core.Shared.Language
                 d.Add(NetworkError, "Kontrollér din forbindelse og prøv igen");
                 d.Add(NewTask, "Ny opgave");
                 d.Add(No, "Nej");
+                d.Add(NoFutureDateIssue, "Datoen må ikke ligge i fremtiden");
                 // Like Diagnose, Note reuses its key's own string as the displayed text.
                 d.Add(Note, Note);
+                d.Add(NoTreatmentForDiagnoseIssue, "Diagnosen har ingen behandling");
                 d.Add(Ok, "OK");
                 d.Add(OverDue, "Overskredet:");
                 d.Add(OverDueAndToday, "Overskredet/i dag");

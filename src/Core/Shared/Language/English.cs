@@ -19,10 +19,12 @@ namespace NordeRex.Core.Shared.Language
                 // fail the whole dictionary.
                 var d = new Dictionary<string, string>();
                 d.Add(AboutAmount, "about quantity");
+                d.Add(AfterTerminationTreatmentCantBeComplete, "The treatment can't be completed after the animal has been put down");
                 // Many entries use the key constant as the English text. Changing a key's string
                 // value therefore also changes what is shown.
                 d.Add(All, All);
                 d.Add(Amount, "Quantity");
+                d.Add(AnimalTypeCapitalized, "Animal type");
                 d.Add(AssignedTo, "Assigned");
                 d.Add(BarcodeNotValid, "Barcode is not valid");
                 d.Add(Cage, Cage);
@@ -46,6 +48,7 @@ namespace NordeRex.Core.Shared.Language
                 d.Add(Dead, Dead);
                 d.Add(DefaultStatisticsText, "Choose to and from date for statistics. You need to be online to get the statistics.");
                 d.Add(Diagnose, Diagnose);
+                d.Add(DiagnoseCapitalized, "Diagnose");
                 d.Add(Done, Done);
                 d.Add(DownloadingData, "Loading data...");
                 d.Add(DownloadingStatistics, "Loading statistics...");
@@ -63,6 +66,7 @@ namespace NordeRex.Core.Shared.Language
                 d.Add(FodderUsage, "Feed comsumption");
                 d.Add(FodderUsageKilo, "Kg");
                 d.Add(FodderUsageTodaysTotal, "Todays total comsumption");
+                d.Add(FollowingFieldsMissingOrWrongInput, "The following fields are missing or wrong");
                 d.Add(Gender, Gender);
                 d.Add(GetStatistics, "Download statistics");
                 d.Add(Hall, "Shed");
@@ -88,6 +92,7 @@ namespace NordeRex.Core.Shared.Language
                 d.Add(LoggingIn, "Log in...");
                 d.Add(Login, "login");
                 d.Add(LoginChrNumber, "CHR number");
+                d.Add(LoginDataError, "The farm's data could not be loaded, please try again");
                 d.Add(LoginError, "Please check your login informations and try again");
                 d.Add(LoginInfoText, "If you haven't received your registration number, username and password please contact your Norderex administrator");
                 d.Add(LoginOfflineError, "You need to be online to log in for the first time");
@@ -98,7 +103,9 @@ namespace NordeRex.Core.Shared.Language
                 d.Add(NetworkError, "Please check your internet and try again");
                 d.Add(NewTask, "New task");
                 d.Add(No, No);
+                d.Add(NoFutureDateIssue, "The date can't be in the future");
                 d.Add(Note, Note);
+                d.Add(NoTreatmentForDiagnoseIssue, "The diagnose has no treatment");
                 d.Add(Ok, "OK");
                 d.Add(OverDue, "Overdue:");
                 d.Add(OverDueAndToday, "Overdue/today");

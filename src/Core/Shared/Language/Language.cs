@@ -15,8 +15,10 @@ namespace NordeRex.Core.Shared.Language
         /// throws instead of falling back.
         /// </summary>
         public const string AboutAmount = "AboutAmount";
+        public const string AfterTerminationTreatmentCantBeComplete = "AfterTerminationTreatmentCantBeComplete";
         public const string All = "All";
         public const string Amount = "Amount";
+        public const string AnimalTypeCapitalized = "AnimalTypeCapitalized";
         public const string AssignedTo = "AssignedTo";
         public const string BarcodeNotValid = "BarcodeNotValid";
         public const string Cage = "Cage";
@@ -39,6 +41,7 @@ namespace NordeRex.Core.Shared.Language
         public const string Dead = "Dead";
         public const string DefaultStatisticsText = "DefaultStatisticsText";
         public const string Diagnose = "Diagnose";
+        public const string DiagnoseCapitalized = "DiagnoseCapitalized";
         public const string Done = "Done";
         public const string DownloadingData = "DownloadingData";
         public const string DownloadingStatistics = "DownloadingStatistics";
@@ -56,6 +59,7 @@ namespace NordeRex.Core.Shared.Language
         public const string FodderUsage = "FodderUsage";
         public const string FodderUsageKilo = "FodderUsageKilo";
         public const string FodderUsageTodaysTotal = "FodderUsageTodaysTotal";
+        public const string FollowingFieldsMissingOrWrongInput = "FollowingFieldsMissingOrWrongInput";
         public const string Gender = "Gender";
         public const string GetStatistics = "GetStatistics";
         public const string Hall = "Hall";
@@ -79,6 +83,7 @@ namespace NordeRex.Core.Shared.Language
         public const string LoggingIn = "LoggingIn";
         public const string Login = "Login";
         public const string LoginChrNumber = "LoginChrNumber";
+        public const string LoginDataError = "LoginDataError";
         public const string LoginError = "LoginError";
         public const string LoginInfoText = "LoginInfoText";
         public const string LoginOfflineError = "LoginOfflineError";
@@ -89,7 +94,9 @@ namespace NordeRex.Core.Shared.Language
         public const string NetworkError = "NetworkError";
         public const string NewTask = "NewTask";
         public const string No = "No";
+        public const string NoFutureDateIssue = "NoFutureDateIssue";
         public const string Note = "Note";
+        public const string NoTreatmentForDiagnoseIssue = "NoTreatmentForDiagnoseIssue";
         public const string Ok = "Ok";
         public const string OverDue = "OverDue";
         public const string OverDueAndToday = "OverDueAndToday";
