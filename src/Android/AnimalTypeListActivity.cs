@@ -4,7 +4,7 @@ using NordeRex.Android.Adapters;
 using System.Collections.Generic;
 using NordeRex.Core.Shared.DAL.Model;
 using Android.Content;
-using NordeRex.Core.Shared.Language.LanguageHelper;
+using NordeRex.Core.Shared.Language;
 using NordeRex.Android.Helpers;
 namespace NordeRex.Android
 {

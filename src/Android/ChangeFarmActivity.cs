@@ -5,10 +5,11 @@ using System.Linq;
 using System.Collections.Generic;
 using NordeRex.Core.Shared.DAL.Model;
 using NordeRex.Core.Shared.SAL;
+using NordeRex.Core.Shared.DAL;
 using NordeRex.Android.Receivers;
 using Android.Content;
 using Android.Widget;
-using NordeRex.Core.Shared.Language.LanguageHelper;
+using NordeRex.Core.Shared.Language;
 using System.Threading;
 using Android.Views;
 using NordeRex.Android.Adapters;
@@ -100,12 +101,7 @@ namespace NordeRex.Android
 						var settings = Settings.GetSettings();
 
 						settings.FarmID = newFarm.FarmID;
-						settings.FarmNumber = newFarm.FarmNumber;
-						settings.FarmName = newFarm.Name;
-						// Any hall belongs to the old farm, so the hall selection is cleared.
-						settings.HallID = null;
-						settings.HallNumber = null;
-						settings.HallName = null;
+						settings.CHRNumber = newFarm.CHRNumber.ToString();
 						// Resetting LatestSync makes the next check fetch fresh data for the new
 						// farm.
 						settings.ResetLatestSync();

@@ -69,13 +69,18 @@ namespace NordeRex.Android
                 // through RunOnUiThread.
                 new System.Threading.Thread(new System.Threading.ThreadStart(delegate()
                 {
-                    // Each check's message is folded into issueString, so one toast can report
+                    // The repeat index and assignee come from the dialogs below.
+                    var task = NordeRex.Core.Shared.DAL.Model.FarmTask.Create();
+                    task.Title = taskTitleText.Text;
+                    task.Note = taskNoteText.Text;
+                    task.Date = taskDueDatePicker.SelectedDate;
+                    task.Location = taskLocationText.Text;
+                    task.AssignedToUserID = _selectedUser;
+                    task.RepeatInterval = _selectedRepeat;
+                    task.RepeatUntil = taskRepeatUntilPicker.SelectedDate;
+                    // Every issue of the task is folded into issueString, so one toast can report
                     // every problem at once.
-                    var issueString = taskDueDatePicker.ValidationIssue;
-                    issueString = ParseValidationIssue(issueString, taskRepeatUntilPicker.ValidationIssue);
-                    issueString = ParseValidationIssue(issueString, taskTitleText.ValidateTaskTitle());
-                    issueString = ParseValidationIssue(issueString, taskLocationText.ValidateTaskTitle());
-                    issueString = ParseValidationIssue(issueString, taskNoteText.ValidateTaskNote());
+                    var issueString = task.GetIssues().Aggregate(string.Empty, (current, issue) => current + issue + "\n");
 
                     // Any issue keeps the screen open with nothing saved.
                     if (!string.IsNullOrEmpty(issueString))
@@ -85,11 +90,7 @@ namespace NordeRex.Android
                     }
                     else
                     {
-                        // -1 as ID marks a new task; the repeat index and assignee come from the
-                        // dialogs below.
-                        var task = new NordeRex.Core.Shared.DAL.Model.Task(-1, taskTitleText.Text, taskNoteText.Text, taskDueDatePicker.SelectedDate, taskLocationText.Text, null, null, _selectedUser, string.Empty, _selectedRepeat, taskRepeatUntilPicker.SelectedDate);
-
-                        task.Save(NordeRex.Core.Shared.DAL.ActionState.Added);
+                        task.Save(Reachability.IsNordeRexReachable());
 
                         RunOnUiThread(() => progressDialog.Dismiss());
                         RunOnUiThread(() => Toast.MakeText(this, LanguageHelper.SharedHelper.GetText("Saved"), ToastLength.Short).Show());

@@ -7,13 +7,11 @@ using Android.Content;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using Android.Webkit;
 using Android.Util;
 using Android.Graphics;
 using NordeRex.Core.Shared.DAL;
 using NordeRex.Core.Shared.DAL.Model;
 using System.Threading;
-using NordeRex.Core.Shared.Webservice;
 using NordeRex.Android.Controls;
 using NordeRex.Core.Shared.Language;
 using NordeRex.Android.Helpers;
@@ -89,57 +87,32 @@ namespace NordeRex.Android
 				try{		
 					var issues = new List<string>();
 
-					// A missing date is reported once; the future check runs only when a date
-					// exists, so GetDate().Value cannot throw here.
-					if (_datePicker.GetDate() == null)
-					{
-						issues.Add(LanguageHelper.SharedHelper.GetText ("EnterDateIssue"));
-					}
-					else if (_datePicker.GetDate().Value.ToUniversalTime() > DateTime.UtcNow)
+					// The picker always holds a date (noon of the day); only a later day is refused.
+					if (_datePicker.SelectedDate.Date > DateTime.Today)
 					{
 						issues.Add(LanguageHelper.SharedHelper.GetText ("NoFutureDateIssue"));
 					}
-					if (_diagnosePicker.SelectedDiagnose == null)
-					{
-						issues.Add(LanguageHelper.SharedHelper.GetText ("EnterDiagnoseIssue"));
-					}
-					else if (!_diagnosePicker.SelectedDiagnose.IsTreatable)
+					// A missing diagnose, type, gender or location is among the treatment's own
+					// issues below.
+					if (_diagnosePicker.SelectedDiagnose != null && !_diagnosePicker.SelectedDiagnose.IsTreatable)
 					{
 						issues.Add(LanguageHelper.SharedHelper.GetText ("NoTreatmentForDiagnoseIssue"));
 					}
-					if (_animalTypePicker.SelectedAnimalType == null)
-					{
-						issues.Add(LanguageHelper.SharedHelper.GetText ("EnterTypeIssue"));
-					}
-					if (_genderSelector.SelectedGender == null)
-					{
-						issues.Add(LanguageHelper.SharedHelper.GetText ("EnterGenderIssue"));
-					}
-					// Only fails when both coordinates are null; a single missing coordinate is
-					// let through and saved as is.
-					if (_locationBar.Latitude == null && _locationBar.Longitude == null)
-					{
-						issues.Add(LanguageHelper.SharedHelper.GetText ("CoordinatesIssue"));
-					}
+					var treatment = Treatment.Create();
+					treatment.ShouldStartOn = _datePicker.SelectedDate;
+					treatment.DiagnoseID = _diagnosePicker.SelectedDiagnoseId;
+					treatment.AnimalGenderID = _genderSelector.SelectedGender;
+					treatment.AnimalTypeID = _animalTypePicker.SelectedAnimalTypeId;
+					LocationHelper.SetLocationOnTreatment(_locationBar, treatment);
+					issues.AddRange(treatment.GetIssues());
 
 					if (issues.Count == 0)
 					{
 						// The started flag comes from the button pressed: "TreatmentStarted"
-						// passes true, "ToBeTreated" passes false.
-						var treatment = Treatment.Create(isTreatmentStarted);
-						treatment.Date = _datePicker.GetDate().Value;
-						treatment.DiagnoseID = _diagnosePicker.SelectedDiagnose.DiagnoseID;
-						treatment.GenderID = _genderSelector.SelectedGender;
-						treatment.AnimalTypeID = _animalTypePicker.SelectedAnimalType.AnimalTypeID;
-						treatment.Latitude = _locationBar.Latitude;
-						treatment.Longitude = _locationBar.Longitude;
-						treatment.Save();
-
-						// The remember-location choice is stored before ResetView runs, because
-						// ResetView reads it back from Settings.
-						var settings = Settings.GetSettings();
-						settings.RememberLocation = _locationBar.IsLocationRemembered;
-						settings.Save();
+						// completes the steps due now, "ToBeTreated" leaves them open.
+						treatment = Treatment.InitializeAndSaveTreatment(treatment, Reachability.IsNordeRexReachable());
+						if (isTreatmentStarted)
+							treatment.Treated(Reachability.IsNordeRexReachable());
 
 						RunOnUiThread(ResetView);
 						RunOnUiThread(() => {

@@ -35,7 +35,7 @@ namespace NordeRex.Android
         {
             base.OnCreate(bundle);
             // Slide-in animation on opening; Finish plays the opposite slide.
-            OverridePendingTransition(Resource.Anim.slide_in_left, Resource.Anim.slide_out_right);
+            OverridePendingTransition(Resource.Animation.slide_in_left, Resource.Animation.slide_out_right);
 
             // Created once; registered in OnResume and unregistered in OnPause, so it is only
             // registered while the activity is in the foreground.
@@ -68,7 +68,7 @@ namespace NordeRex.Android
         public override void Finish ()
         {
             base.Finish ();
-            OverridePendingTransition(Resource.Anim.slide_in_right, Resource.Anim.slide_out_left);
+            OverridePendingTransition(Resource.Animation.slide_in_right, Resource.Animation.slide_out_left);
         }
 
 		/**
@@ -90,7 +90,7 @@ namespace NordeRex.Android
 		 * Update title for an activity
 		 * @param isPrevMenu True indicate an extra back arrow should be visible, default is false
 		 */
-        protected void SetActionBarTitle(string text, bool isPrevMenu)
+        protected void SetActionBarTitle(string text, bool isPrevMenu = false)
         {
             if (_actionBar != null)
             {

@@ -38,15 +38,17 @@ namespace NordeRex.Android
 				var dialog = ProgressDialog.Show (this, "", Core.Shared.Language.LanguageHelper.SharedHelper.GetText("Saving"), true);
 				new System.Threading.Thread (new System.Threading.ThreadStart (delegate
 					{
-						FodderUsage feedUsage = new FodderUsage ();
+						FodderUsage feedUsage = FodderUsage.Create ();
 						// Only the date part is stored, so one record stands for the whole day's
 						// total.
-						feedUsage.Date = datePicker.SelectedDate.Date;
+						feedUsage.CreatedOn = datePicker.SelectedDate.Date;
 						// Parses on the worker thread; empty or non-numeric text throws there,
 						// with no catch, and the progress dialog is never dismissed.
-						feedUsage.Amount = double.Parse (amountField.Text);
+						feedUsage.Amount = decimal.Parse (amountField.Text);
+						feedUsage.FarmID = Settings.GetSettings ().FarmID;
+						feedUsage.CreatedByUserID = Settings.GetSettings ().UserID;
 
-						EntityManager.Instance.Insert (feedUsage);
+						feedUsage.Save (Reachability.IsNordeRexReachable ());
 						Insights.Track ("Daily feed logged", new System.Collections.Generic.Dictionary<string, string> { { "Amount", feedUsage.Amount.ToString() } });
 						RunOnUiThread(() => Toast.MakeText(this, LanguageHelper.SharedHelper.GetText("Saved"), ToastLength.Short).Show());
 						// Dismiss is called straight from the worker thread, unlike the toast,

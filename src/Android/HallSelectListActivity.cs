@@ -6,12 +6,11 @@ using Android.Runtime;
 using NordeRex.Android.Adapters;
 using NordeRex.Android.Helpers;
 using NordeRex.Android.Receivers;
-using NordeRex.Android.Views;
 using NordeRex.Core.Shared.DAL.Model;
 using Android.Views;
 using Android.Widget;
 using NordeRex.Core.Shared.SAL;
-using NordeRex.Core.Shared.Language.LanguageHelper;
+using NordeRex.Core.Shared.Language;
 
 namespace NordeRex.Android
 {

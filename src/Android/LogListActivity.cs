@@ -11,7 +11,7 @@ using NordeRex.Android.Helpers;
 using NordeRex.Android.Receivers;
 using NordeRex.Core.Shared.DAL.Model;
 using Android.Views;
-using NordeRex.Core.Shared.Language.LanguageHelper;
+using NordeRex.Core.Shared.Language;
 using NordeRex.Core.Shared.DAL;
 using PullToRefresharp.Android.Widget;
 using PullToRefresharp.Android.Views;

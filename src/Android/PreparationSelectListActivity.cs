@@ -11,7 +11,6 @@ using PullToRefresharp.Android.Widget;
 using NordeRex.Android.Adapters;
 using NordeRex.Core.Shared.DAL;
 using NordeRex.Core.Shared.DAL.Model;
-using NordeRex.Core.Shared.Webservice;
 using NordeRex.Core.Shared.Language;
 using NordeRex.Android.ViewModels;
 using NordeRex.Android.Helpers;

@@ -1,6 +1,5 @@
 using Android.App;
 using Android.Net;
-using Android.Net.Wifi;
 using NordeRex.Core.Shared.DAL.Model;
 
 namespace NordeRex.Android

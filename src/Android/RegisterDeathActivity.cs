@@ -153,6 +153,23 @@ namespace NordeRex.Android
             return 1;
         }
 
+        /// <summary>
+        /// Saves one death for the counted animals at the location; true once it is stored.
+        /// </summary>
+        private bool SaveDeath()
+        {
+            var location = _locationBar.GetLocation();
+            var death = Death.Create();
+            death.DueOn = _datePicker.SelectedDate;
+            death.DiagnoseID = _diagnosePicker.SelectedDiagnoseId;
+            death.AnimalTypeID = _animalTypePicker.SelectedAnimalTypeId;
+            death.AnimalGenderID = _genderSelector.SelectedGender;
+            death.CageRangeID = location.CageRange != null ? location.CageRange.CageRangeID : (int?)null;
+            death.CageNumber = location.CageNumber;
+            death.AnimalCount = GetAnimalCount(_animalCount);
+            return death.SaveDeath(Reachability.IsNordeRexReachable()) != null;
+        }
+
         protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)
         {
             base.OnActivityResult(requestCode, resultCode, data);

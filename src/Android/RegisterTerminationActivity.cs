@@ -6,6 +6,7 @@ using NordeRex.Android.Controls;
 using NordeRex.Android.Helpers;
 using NordeRex.Core.Shared.DAL.Model;
 using NordeRex.Core.Shared.Language;
+using Android.Util;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -81,21 +82,6 @@ namespace NordeRex.Android
                     // to 1, so the count check further down never fails.
                     var animalCount = GetAnimalCount(_animalCount);
 
-                    // Clears every location field on the default-mode steps of the terminated bar
-                    // configuration and saves each one, before validation runs; this happens even
-                    // when the save is then rejected.
-                    foreach (var step in BarConfigurations.TerminatedConfiguration.GetDefaultMode().Steps)
-                    {
-                        step.FavouriteLocationID = null;
-                        step.HallID = null;
-                        step.CageRangeID = null;
-                        step.CageNumber = null;
-                        step.LocationStepID = null;
-                        step.Save();
-                    }
-                    var favorites = FavouriteLocation.GetFavouriteLocations();
-                    var farm = Farm.GetCurrentFarm();
-
 
                     // Keys are the localized field names, so two fields with the same translated
                     // label would collide and throw on construction.
@@ -131,44 +117,21 @@ namespace NordeRex.Android
                     {
                         try
                         {
-                            // A hall without an ID is matched as hall 0. The first favourite that
-                            // maps this hall, cage range and cage number becomes the record's
-                            // favourite location.
-                            var filteredFavorites = favorites.Where(b => b.HasLocationMapping(location.Hall.ID ?? 0, location.CageRange, location.CageNumber));
-                            var varFavorite = default(FavouriteLocation);
-                            var step = default(BarStep);
-                            if (filteredFavorites != null && filteredFavorites.Count() > 0)
-                            {
-                                varFavorite = filteredFavorites.FirstOrDefault();
-                                // The bar steps for the farm are loaded again for every animal;
-                                // the step is the first one tied to the matched favourite, or null
-                                // when there is none.
-                                var farmsteps = FarmBarStep.GetBarStepsForFarmID(farm.ID);
-                                step = farmsteps.FirstOrDefault(barStep => barStep.FavouriteLocationID == varFavorite.ID);
-                            }
-
                             // DueOn and CreatedOn use the end of today's local day converted to
                             // UTC, not the date chosen in the picker; the picker is only checked
                             // for being set.
-                            var today = DateTime.Now.EndOfDay().ToUniversalTime();
-                            var termination = new Termination()
-                                {
-                                    FavouriteLocationID = varFavorite == null ? (int?)null : varFavorite.ID,
-                                    CageNumber = location.CageNumber,
-                                    CageRangeID = location.CageRange == null ? (int?)null : location.CageRange.ID,
-                                    HallID = location.Hall.ID,
-                                    AnimalTypeID = animalType.ID,
-                                    DueOn = today,
-                                    AnimalGenderID = _genderSelector.SelectedGender,
-                                    LocationStepID = step == null ? (int?)null : step.ID,
-                                    ToBeRegistered = false,
-                                    CreatedOn = today,
-                                    TreatmentStepID = null,
-                                    DiagnoseID = diagnose.ID,
-                                    CreatedByUserID = User.GetLoggedOnUser().ID,
-                                    TerminationsActionStepID = Treatment.Treated.ID,
-                                };
-                            termination.Save();
+                            var today = DateTime.Today.AddDays(1).AddTicks(-1).ToUniversalTime();
+                            var termination = Termination.Create();
+                            termination.CageNumber = location.CageNumber;
+                            termination.CageRangeID = location.CageRange == null ? (int?)null : location.CageRange.CageRangeID;
+                            termination.HallID = location.Hall.HallID;
+                            termination.AnimalTypeID = animalType.AnimalTypeID;
+                            termination.DueOn = today;
+                            termination.AnimalGenderID = _genderSelector.SelectedGender;
+                            termination.CreatedOn = today;
+                            termination.DiagnoseID = diagnose.DiagnoseID;
+                            termination.CreatedByUserID = Settings.GetSettings().UserID;
+                            termination.HasBeenTerminated(Reachability.IsNordeRexReachable());
                         }
                         catch (Exception ex)
                         {
@@ -195,8 +158,8 @@ namespace NordeRex.Android
                 }).Start();
             };
 
-            // Same as the handler above, but the records get no TerminationsActionStepID, so they
-            // stay pending until handled on the action screen.
+            // Same as the handler above, but the records are not marked terminated, so they stay
+            // pending until handled on the action screen.
             shouldBeTerminated.Click += (e, r) =>
             {
                 var progressDialog = ProgressDialog.Show(this, "", LanguageHelper.SharedHelper.GetText("Saving"), true);
@@ -208,16 +171,6 @@ namespace NordeRex.Android
                     var diagnose = _diagnosePicker.SelectedDiagnose;
                     var animalType = _animalTypePicker.SelectedAnimalType;
                     var animalCount = GetAnimalCount(_animalCount);
-
-                    foreach (var step in BarConfigurations.TerminatedConfiguration.GetDefaultMode().Steps)
-                    {
-                        step.FavouriteLocationID = null;
-                        step.HallID = null;
-                        step.CageRangeID = null;
-                        step.CageNumber = null;
-                        step.LocationStepID = null;
-                        step.Save();
-                    }
 
                     var validations = new Dictionary<string, bool> { { LanguageHelper.SharedHelper.GetText("DiagnoseCapitalized"), diagnose != null }, 
                                                                      { LanguageHelper.SharedHelper.GetText("Location"), location.IsValid },
@@ -239,47 +192,23 @@ namespace NordeRex.Android
                         return;
                     }
 
-                    // Unlike the other handler, farm and favourites are loaded only after
-                    // validation passes.
-                    var farm = Farm.GetCurrentFarm();
-                    var favorites = FavouriteLocation.GetFavouriteLocations();
-
                     for (var i = 0; i < animalCount; i++)
                     {
                         try
                         {
-                            Termination termination = new Termination();
-                            var today = DateTime.Now.EndOfDay().ToUniversalTime();
-                            var filteredFavorites = favorites.Where(b => b.HasLocationMapping(location.Hall.ID ?? 0, location.CageRange, location.CageNumber));
-                            FavouriteLocation varFavorite;
-                            BarStep step;
-                            if (filteredFavorites != null && filteredFavorites.Count() > 0)
-                            {
-                                varFavorite = filteredFavorites.FirstOrDefault();
-                                // get first barstep for this farm and this favouritelocation for termination
-                                var farmsteps = FarmBarStep.GetBarStepsForFarmID(farm.ID);
-                                step = farmsteps.FirstOrDefault(barStep => barStep.FavouriteLocationID == varFavorite.ID);
-                            }
-                            else
-                            {
-                                varFavorite = null;
-                                step = null;
-                            }
+                            Termination termination = Termination.Create();
+                            var today = DateTime.Today.AddDays(1).AddTicks(-1).ToUniversalTime();
 
-                            termination.FavouriteLocationID = varFavorite == null ? (int?)null : varFavorite.ID;
                             termination.CageNumber = location.CageNumber;
-                            termination.CageRangeID = location.CageRange == null ? (int?)null : location.CageRange.ID;
-                            termination.HallID = location.Hall.ID;
-                            termination.AnimalTypeID = animalType.ID;
+                            termination.CageRangeID = location.CageRange == null ? (int?)null : location.CageRange.CageRangeID;
+                            termination.HallID = location.Hall.HallID;
+                            termination.AnimalTypeID = animalType.AnimalTypeID;
                             termination.DueOn = today;
                             termination.AnimalGenderID = _genderSelector.SelectedGender;
-                            termination.LocationStepID = step == null ? (int?)null : step.ID;
-                            termination.ToBeRegistered = false;
                             termination.CreatedOn = today;
-                            termination.TreatmentStepID = null;
-                            termination.DiagnoseID = diagnose.ID;
-                            termination.CreatedByUserID = User.GetLoggedOnUser().ID;
-                            termination.Save();
+                            termination.DiagnoseID = diagnose.DiagnoseID;
+                            termination.CreatedByUserID = Settings.GetSettings().UserID;
+                            termination.Save(Reachability.IsNordeRexReachable());
                         }
                         catch (Exception ex)
                         {
@@ -353,7 +282,7 @@ namespace NordeRex.Android
            
             switch(requestCode)
             {
-                    case (int)RequestCodes.SelectDiagnose:
+                    case FLDiagnosePicker.RequestCode:
                     // -1 marks a missing extra; a negative id leaves the selection unchanged. Note
                     // the return here leaves the method, not just the switch.
                     var diagnoseId = data.GetIntExtra("diagnoseId", -1);
@@ -362,7 +291,7 @@ namespace NordeRex.Android
                     var diaosestep = NordeRex.Core.Shared.DAL.Model.Diagnose.GetDiagnose(diagnoseId);
                     _diagnosePicker.SelectedDiagnose = diaosestep;
                     break;
-                    case (int)RequestCodes.SelectAnimalType:
+                    case FLAnimalTypePicker.RequestCode:
                     var animalTypeId = data.GetIntExtra("animalTypeId", -1);
                         if (animalTypeId >= 0)
                         {

@@ -9,7 +9,6 @@ using Android.Graphics;
 using Android.OS;
 using Android.Widget;
 using NordeRex.Android.Helpers;
-using Android.Hardware;
 using Android.Views;
 using NordeRex.Android.Controls;
 using Android.Content.PM;
@@ -74,19 +73,20 @@ namespace NordeRex.Android
                 {
 						// This runs on the UI thread, which is required because it reads the input
 						// views.
-						OnUIThread(() => 
+						RunOnUiThread(() => 
 						{
 
-                    var issues = new List<string>();
-                    // Each Validate call returns a message or an empty value; all are joined with
-                    // newlines, so only whitespace means every input passed.
-                    issues.Add(_weight.Validate(LanguageHelper.SharedHelper.GetText("Weight"), true, Helpers.Validation.TextValidate.NumericDecimal));
-					Validation.TextValidate valid = _animalTypePicker.ValidateInput();
-                    issues.Add(_animalTypePicker.Validate(LanguageHelper.SharedHelper.GetText("Type"), true, valid));
-                    valid = _genderSelector.ValidateInput();
-                    issues.Add(_genderSelector.Validate(LanguageHelper.SharedHelper.GetText("Gender"), true, valid));
-                    valid = _locationBar.ValidateInput();
-                    issues.Add(_locationBar.Validate(LanguageHelper.SharedHelper.GetText("Location"), true, valid));
+                    var weighing = Core.Shared.DAL.Model.Weighing.Create();
+                    weighing.Date = _datePicker.SelectedDate;
+                    weighing.Weight = int.TryParse(_weight.Text, out var weight) ? weight : 0;
+                    weighing.AnimalTypeID = _animalTypePicker.SelectedAnimalTypeId;
+                    weighing.AnimalGenderID = _genderSelector.SelectedGender;
+                    LocationHelper.SetLocationOnWeighing(_locationBar, weighing);
+                    // The weighing's own issues (weight, location) and those of the type and gender
+                    // pickers are joined with newlines, so only whitespace means every input passed.
+                    var issues = weighing.GetIssues();
+                    issues.AddRange(_animalTypePicker.BuildIssueString());
+                    issues.AddRange(_genderSelector.BuildIssueString());
                     string issueString = issues.Aggregate(string.Empty, (current, issue) => current + issue + "\n");
 					
 					if(!string.IsNullOrWhiteSpace(issueString))
@@ -96,14 +96,10 @@ namespace NordeRex.Android
 						return;
 					}
 					
-                    // Reached only after validation, which is relied on here: the location, type
-                    // and gender are used without null checks.
-                    var nordeRexLocation = ((FLLocation)_locationBar.NordeRexLocation).Location;
-                    // The argument 1 is passed as is. The form is not reset after saving.
-                    var weighingViewModel = _weight.CreateWeighing(_datePicker.Date, _animalTypePicker.SelectedAnimalType.AnimalTypeID, _genderSelector.SelectedGender.Value, nordeRexLocation.HallID, nordeRexLocation.CageRangeID, nordeRexLocation.CageNumber, 1, DeviceInfo.UserId);
-					weighingViewModel.GetModel().Save();
-						ServiceHelper.SendLog();
-						OnUIThread(() => 
+                    // The form is not reset after saving.
+					weighing.Weigh(Reachability.IsNordeRexReachable());
+						if (Reachability.IsNordeRexReachable()) Core.Shared.DAL.EntityManager.Instance.UploadAllUnsyncedEntities();
+						RunOnUiThread(() => 
 						{
 					progressDialog.Hide();
 						});

@@ -80,6 +80,48 @@ namespace NordeRex.Android {
 		}
 		
 		// Application resources.
+		public class Animation
+		{
+			// aapt resource value: 0x7f090000
+			public const int hold = 2131296256;
+			
+			// aapt resource value: 0x7f090001
+			public const int PopLeftIn = 2131296257;
+			
+			// aapt resource value: 0x7f090002
+			public const int PopLeftOut = 2131296258;
+			
+			// aapt resource value: 0x7f090003
+			public const int PushLeftInNoFade = 2131296259;
+			
+			// aapt resource value: 0x7f090004
+			public const int PushLeftOutNoFade = 2131296260;
+			
+			// aapt resource value: 0x7f090005
+			public const int slide_in_left = 2131296261;
+			
+			// aapt resource value: 0x7f090006
+			public const int slide_in_right = 2131296262;
+			
+			// aapt resource value: 0x7f090007
+			public const int slide_out_left = 2131296263;
+			
+			// aapt resource value: 0x7f090008
+			public const int slide_out_right = 2131296264;
+			
+			// aapt resource value: 0x7f090009
+			public const int slide_out_up_short = 2131296265;
+			
+			static Animation()
+			{
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Animation()
+			{
+			}
+		}
+		
 		public class Attribute
 		{
 			// aapt resource value: 0x7f010001
@@ -474,6 +516,219 @@ namespace NordeRex.Android {
 			
 			// aapt resource value: 0x7f020064
 			public const int type_black = 2130837604;
+			
+			// aapt resource value: 0x7f020065
+			public const int icon_aspot = 2130837605;
+			
+			// aapt resource value: 0x7f020066
+			public const int icon_female_big = 2130837606;
+			
+			// aapt resource value: 0x7f020067
+			public const int icon_female_big_selected = 2130837607;
+			
+			// aapt resource value: 0x7f020068
+			public const int icon_gender_h = 2130837608;
+			
+			// aapt resource value: 0x7f020069
+			public const int icon_gender_h_dk = 2130837609;
+			
+			// aapt resource value: 0x7f02006a
+			public const int icon_gender_h_dk_selected = 2130837610;
+			
+			// aapt resource value: 0x7f02006b
+			public const int icon_gender_h_selected = 2130837611;
+			
+			// aapt resource value: 0x7f02006c
+			public const int icon_male_big = 2130837612;
+			
+			// aapt resource value: 0x7f02006d
+			public const int icon_male_big_selected = 2130837613;
+			
+			// aapt resource value: 0x7f02006e
+			public const int icon_qrcode_scan = 2130837614;
+			
+			// aapt resource value: 0x7f02006f
+			public const int AnimalTypeDa = 2130837615;
+			
+			// aapt resource value: 0x7f020070
+			public const int AnimalTypeDefault = 2130837616;
+			
+			// aapt resource value: 0x7f020071
+			public const int AnimalTypeEn = 2130837617;
+			
+			// aapt resource value: 0x7f020072
+			public const int backarrow = 2130837618;
+			
+			// aapt resource value: 0x7f020073
+			public const int ChangeFarmDa = 2130837619;
+			
+			// aapt resource value: 0x7f020074
+			public const int ChangeFarmEn = 2130837620;
+			
+			// aapt resource value: 0x7f020075
+			public const int ChooseDiagnoseDa = 2130837621;
+			
+			// aapt resource value: 0x7f020076
+			public const int ChooseDiagnoseEn = 2130837622;
+			
+			// aapt resource value: 0x7f020077
+			public const int ChooseHallDa = 2130837623;
+			
+			// aapt resource value: 0x7f020078
+			public const int ChooseHallEn = 2130837624;
+			
+			// aapt resource value: 0x7f020079
+			public const int CreateTaskDa = 2130837625;
+			
+			// aapt resource value: 0x7f02007a
+			public const int CreateTaskEn = 2130837626;
+			
+			// aapt resource value: 0x7f02007b
+			public const int FodderUsageDa = 2130837627;
+			
+			// aapt resource value: 0x7f02007c
+			public const int FodderUsageEn = 2130837628;
+			
+			// aapt resource value: 0x7f02007d
+			public const int left_arrow_icon = 2130837629;
+			
+			// aapt resource value: 0x7f02007e
+			public const int LogListDa = 2130837630;
+			
+			// aapt resource value: 0x7f02007f
+			public const int LogListEn = 2130837631;
+			
+			// aapt resource value: 0x7f020080
+			public const int MainMenuDa = 2130837632;
+			
+			// aapt resource value: 0x7f020081
+			public const int MainMenuEn = 2130837633;
+			
+			// aapt resource value: 0x7f020082
+			public const int MivetiaIconAvgang = 2130837634;
+			
+			// aapt resource value: 0x7f020083
+			public const int MivetiaIconDoyrkfall = 2130837635;
+			
+			// aapt resource value: 0x7f020084
+			public const int MivetiaIconEndreAnlegg = 2130837636;
+			
+			// aapt resource value: 0x7f020085
+			public const int MivetiaIconFoerforbruk = 2130837637;
+			
+			// aapt resource value: 0x7f020086
+			public const int MivetiaIconKatalog = 2130837638;
+			
+			// aapt resource value: 0x7f020087
+			public const int MivetiaIconLogg = 2130837639;
+			
+			// aapt resource value: 0x7f020088
+			public const int MivetiaIconLoggut = 2130837640;
+			
+			// aapt resource value: 0x7f020089
+			public const int MivetiaIconOppgaver = 2130837641;
+			
+			// aapt resource value: 0x7f02008a
+			public const int MivetiaIconStatistikk = 2130837642;
+			
+			// aapt resource value: 0x7f02008b
+			public const int MivetiaIconSykdomsoversikt = 2130837643;
+			
+			// aapt resource value: 0x7f02008c
+			public const int MivetiaIconSykdomsregistrering = 2130837644;
+			
+			// aapt resource value: 0x7f02008d
+			public const int MivetiaIconVeiing = 2130837645;
+			
+			// aapt resource value: 0x7f02008e
+			public const int PreparationUsageDa = 2130837646;
+			
+			// aapt resource value: 0x7f02008f
+			public const int PreparationUsageEn = 2130837647;
+			
+			// aapt resource value: 0x7f020090
+			public const int RegisterDeathDa = 2130837648;
+			
+			// aapt resource value: 0x7f020091
+			public const int RegisterDeathEn = 2130837649;
+			
+			// aapt resource value: 0x7f020092
+			public const int RegisterPreparationUsageDa = 2130837650;
+			
+			// aapt resource value: 0x7f020093
+			public const int RegisterPreparationUsageEn = 2130837651;
+			
+			// aapt resource value: 0x7f020094
+			public const int RegisterPreparationWasteDa = 2130837652;
+			
+			// aapt resource value: 0x7f020095
+			public const int RegisterPreparationWasteEn = 2130837653;
+			
+			// aapt resource value: 0x7f020096
+			public const int RegisterStockDa = 2130837654;
+			
+			// aapt resource value: 0x7f020097
+			public const int RegisterStockEn = 2130837655;
+			
+			// aapt resource value: 0x7f020098
+			public const int RegisterTerminationDa = 2130837656;
+			
+			// aapt resource value: 0x7f020099
+			public const int RegisterTerminationEn = 2130837657;
+			
+			// aapt resource value: 0x7f02009a
+			public const int RegisterTreatmentDa = 2130837658;
+			
+			// aapt resource value: 0x7f02009b
+			public const int RegisterTreatmentEn = 2130837659;
+			
+			// aapt resource value: 0x7f02009c
+			public const int RegisterWasteDa = 2130837660;
+			
+			// aapt resource value: 0x7f02009d
+			public const int RegisterWasteEn = 2130837661;
+			
+			// aapt resource value: 0x7f02009e
+			public const int StatisticsDa = 2130837662;
+			
+			// aapt resource value: 0x7f02009f
+			public const int StatisticsEn = 2130837663;
+			
+			// aapt resource value: 0x7f0200a0
+			public const int sync_animation = 2130837664;
+			
+			// aapt resource value: 0x7f0200a1
+			public const int TaskListDa = 2130837665;
+			
+			// aapt resource value: 0x7f0200a2
+			public const int TaskListEn = 2130837666;
+			
+			// aapt resource value: 0x7f0200a3
+			public const int TreatmentDa = 2130837667;
+			
+			// aapt resource value: 0x7f0200a4
+			public const int TreatmentEn = 2130837668;
+			
+			// aapt resource value: 0x7f0200a5
+			public const int TreatmentListDa = 2130837669;
+			
+			// aapt resource value: 0x7f0200a6
+			public const int TreatmentListEn = 2130837670;
+			
+			// aapt resource value: 0x7f0200a7
+			public const int ViewTaskDa = 2130837671;
+			
+			// aapt resource value: 0x7f0200a8
+			public const int ViewTaskEn = 2130837672;
+			
+			// aapt resource value: 0x7f0200a9
+			public const int WeighingDa = 2130837673;
+			
+			// aapt resource value: 0x7f0200aa
+			public const int WeighingEn = 2130837674;
+			
+			// aapt resource value: 0x7f0200ab
+			public const int sync_frame = 2130837675;
 			
 			static Drawable()
 			{
@@ -1030,6 +1285,477 @@ namespace NordeRex.Android {
 			// aapt resource value: 0x7f0800b2
 			public const int treatmentListSectionListItem_locationText = 2131230898;
 			
+			// aapt resource value: 0x7f0800b5
+			public const int amountField = 2131230901;
+			
+			// aapt resource value: 0x7f0800b6
+			public const int amountLabel = 2131230902;
+			
+			// aapt resource value: 0x7f0800b7
+			public const int amountTextView = 2131230903;
+			
+			// aapt resource value: 0x7f0800b8
+			public const int animalcount = 2131230904;
+			
+			// aapt resource value: 0x7f0800b9
+			public const int animalTypeImageView = 2131230905;
+			
+			// aapt resource value: 0x7f0800ba
+			public const int animalTypePicker = 2131230906;
+			
+			// aapt resource value: 0x7f0800bb
+			public const int animalView = 2131230907;
+			
+			// aapt resource value: 0x7f0800bc
+			public const int backImageView = 2131230908;
+			
+			// aapt resource value: 0x7f0800bd
+			public const int buttonDead = 2131230909;
+			
+			// aapt resource value: 0x7f0800be
+			public const int buttonIsTerminated = 2131230910;
+			
+			// aapt resource value: 0x7f0800bf
+			public const int buttonSaveWeighing = 2131230911;
+			
+			// aapt resource value: 0x7f0800c0
+			public const int buttonShouldBeTerminated = 2131230912;
+			
+			// aapt resource value: 0x7f0800c1
+			public const int buttonTreated = 2131230913;
+			
+			// aapt resource value: 0x7f0800c2
+			public const int buttonWell = 2131230914;
+			
+			// aapt resource value: 0x7f0800c3
+			public const int content = 2131230915;
+			
+			// aapt resource value: 0x7f0800c4
+			public const int countLabel = 2131230916;
+			
+			// aapt resource value: 0x7f0800c5
+			public const int CreateTask_AssignedLabel = 2131230917;
+			
+			// aapt resource value: 0x7f0800c6
+			public const int CreateTask_AssignedTo = 2131230918;
+			
+			// aapt resource value: 0x7f0800c7
+			public const int CreateTask_CreateBtn = 2131230919;
+			
+			// aapt resource value: 0x7f0800c8
+			public const int CreateTask_DateLabel = 2131230920;
+			
+			// aapt resource value: 0x7f0800c9
+			public const int CreateTask_DueDate = 2131230921;
+			
+			// aapt resource value: 0x7f0800ca
+			public const int CreateTask_Interval = 2131230922;
+			
+			// aapt resource value: 0x7f0800cb
+			public const int CreateTask_Location = 2131230923;
+			
+			// aapt resource value: 0x7f0800cc
+			public const int CreateTask_LocationLabel = 2131230924;
+			
+			// aapt resource value: 0x7f0800cd
+			public const int CreateTask_Note = 2131230925;
+			
+			// aapt resource value: 0x7f0800ce
+			public const int CreateTask_NoteLabel = 2131230926;
+			
+			// aapt resource value: 0x7f0800cf
+			public const int CreateTask_RepeatLabel = 2131230927;
+			
+			// aapt resource value: 0x7f0800d0
+			public const int CreateTask_RepeatUntilLabel = 2131230928;
+			
+			// aapt resource value: 0x7f0800d1
+			public const int CreateTask_Title = 2131230929;
+			
+			// aapt resource value: 0x7f0800d2
+			public const int CreateTask_TitleLabel = 2131230930;
+			
+			// aapt resource value: 0x7f0800d3
+			public const int CreateTask_Until = 2131230931;
+			
+			// aapt resource value: 0x7f0800d4
+			public const int createTaskButton = 2131230932;
+			
+			// aapt resource value: 0x7f0800d5
+			public const int date = 2131230933;
+			
+			// aapt resource value: 0x7f0800d6
+			public const int dateLabel = 2131230934;
+			
+			// aapt resource value: 0x7f0800d7
+			public const int datePicker = 2131230935;
+			
+			// aapt resource value: 0x7f0800d8
+			public const int dead = 2131230936;
+			
+			// aapt resource value: 0x7f0800d9
+			public const int diagnoseLabel = 2131230937;
+			
+			// aapt resource value: 0x7f0800da
+			public const int diagnoseListNameEntry = 2131230938;
+			
+			// aapt resource value: 0x7f0800db
+			public const int diagnosePicker = 2131230939;
+			
+			// aapt resource value: 0x7f0800dc
+			public const int DividerTop = 2131230940;
+			
+			// aapt resource value: 0x7f0800dd
+			public const int dueTitle = 2131230941;
+			
+			// aapt resource value: 0x7f0800de
+			public const int estimatedUsageButton = 2131230942;
+			
+			// aapt resource value: 0x7f0800df
+			public const int estimatedUsageLabelText = 2131230943;
+			
+			// aapt resource value: 0x7f0800e0
+			public const int farm_current_farm_bar = 2131230944;
+			
+			// aapt resource value: 0x7f0800e1
+			public const int farmListNameEntry = 2131230945;
+			
+			// aapt resource value: 0x7f0800e2
+			public const int from_date = 2131230946;
+			
+			// aapt resource value: 0x7f0800e3
+			public const int gender = 2131230947;
+			
+			// aapt resource value: 0x7f0800e4
+			public const int gender_label = 2131230948;
+			
+			// aapt resource value: 0x7f0800e5
+			public const int genderImageView = 2131230949;
+			
+			// aapt resource value: 0x7f0800e6
+			public const int genderLabel = 2131230950;
+			
+			// aapt resource value: 0x7f0800e7
+			public const int genderSelector = 2131230951;
+			
+			// aapt resource value: 0x7f0800e8
+			public const int genderView = 2131230952;
+			
+			// aapt resource value: 0x7f0800e9
+			public const int hallDueItemsEntry = 2131230953;
+			
+			// aapt resource value: 0x7f0800ea
+			public const int hallNameEntry = 2131230954;
+			
+			// aapt resource value: 0x7f0800eb
+			public const int hallTitle = 2131230955;
+			
+			// aapt resource value: 0x7f0800ec
+			public const int helpImageLogoView = 2131230956;
+			
+			// aapt resource value: 0x7f0800ed
+			public const int helpImageView = 2131230957;
+			
+			// aapt resource value: 0x7f0800ee
+			public const int helpMenu = 2131230958;
+			
+			// aapt resource value: 0x7f0800ef
+			public const int helpOverlayImage = 2131230959;
+			
+			// aapt resource value: 0x7f0800f0
+			public const int Image = 2131230960;
+			
+			// aapt resource value: 0x7f0800f1
+			public const int image = 2131230961;
+			
+			// aapt resource value: 0x7f0800f2
+			public const int isTerminatedButton = 2131230962;
+			
+			// aapt resource value: 0x7f0800f3
+			public const int itemDateTextView = 2131230963;
+			
+			// aapt resource value: 0x7f0800f4
+			public const int itemDiagnoseTextView = 2131230964;
+			
+			// aapt resource value: 0x7f0800f5
+			public const int itemGenderImageView = 2131230965;
+			
+			// aapt resource value: 0x7f0800f6
+			public const int itemLocationTextView = 2131230966;
+			
+			// aapt resource value: 0x7f0800f7
+			public const int listTitleText = 2131230967;
+			
+			// aapt resource value: 0x7f0800f8
+			public const int listView = 2131230968;
+			
+			// aapt resource value: 0x7f0800f9
+			public const int listView1 = 2131230969;
+			
+			// aapt resource value: 0x7f0800fa
+			public const int locationBar = 2131230970;
+			
+			// aapt resource value: 0x7f0800fb
+			public const int locationLabel = 2131230971;
+			
+			// aapt resource value: 0x7f0800fc
+			public const int locationView = 2131230972;
+			
+			// aapt resource value: 0x7f0800fd
+			public const int login_app_version = 2131230973;
+			
+			// aapt resource value: 0x7f0800fe
+			public const int login_build_configuration = 2131230974;
+			
+			// aapt resource value: 0x7f0800ff
+			public const int login_button = 2131230975;
+			
+			// aapt resource value: 0x7f080100
+			public const int login_chr = 2131230976;
+			
+			// aapt resource value: 0x7f080101
+			public const int login_info_text = 2131230977;
+			
+			// aapt resource value: 0x7f080102
+			public const int login_password = 2131230978;
+			
+			// aapt resource value: 0x7f080103
+			public const int login_username_form = 2131230979;
+			
+			// aapt resource value: 0x7f080104
+			public const int mainMenu = 2131230980;
+			
+			// aapt resource value: 0x7f080105
+			public const int MainMenuList = 2131230981;
+			
+			// aapt resource value: 0x7f080106
+			public const int nameTextView = 2131230982;
+			
+			// aapt resource value: 0x7f080107
+			public const int nextTreatmentButton = 2131230983;
+			
+			// aapt resource value: 0x7f080108
+			public const int pa_amountLabelText = 2131230984;
+			
+			// aapt resource value: 0x7f080109
+			public const int pa_dateLabelText = 2131230985;
+			
+			// aapt resource value: 0x7f08010a
+			public const int pa_datePicker = 2131230986;
+			
+			// aapt resource value: 0x7f08010b
+			public const int pa_preparationLabelText = 2131230987;
+			
+			// aapt resource value: 0x7f08010c
+			public const int pa_preparationName = 2131230988;
+			
+			// aapt resource value: 0x7f08010d
+			public const int pa_prepUnit = 2131230989;
+			
+			// aapt resource value: 0x7f08010e
+			public const int pa_SaveButton = 2131230990;
+			
+			// aapt resource value: 0x7f08010f
+			public const int pa_usageField = 2131230991;
+			
+			// aapt resource value: 0x7f080110
+			public const int preparationLabelText = 2131230992;
+			
+			// aapt resource value: 0x7f080111
+			public const int PreparationListView = 2131230993;
+			
+			// aapt resource value: 0x7f080112
+			public const int preparationTableLayout = 2131230994;
+			
+			// aapt resource value: 0x7f080113
+			public const int registerdead_animalcount = 2131230995;
+			
+			// aapt resource value: 0x7f080114
+			public const int registerdead_animaltypepicker = 2131230996;
+			
+			// aapt resource value: 0x7f080115
+			public const int registerdead_count_label = 2131230997;
+			
+			// aapt resource value: 0x7f080116
+			public const int registerdead_date_label = 2131230998;
+			
+			// aapt resource value: 0x7f080117
+			public const int registerdead_datepicker = 2131230999;
+			
+			// aapt resource value: 0x7f080118
+			public const int registerdead_diagnose_label = 2131231000;
+			
+			// aapt resource value: 0x7f080119
+			public const int registerdead_diagnosepicker = 2131231001;
+			
+			// aapt resource value: 0x7f08011a
+			public const int registerdead_gender_label = 2131231002;
+			
+			// aapt resource value: 0x7f08011b
+			public const int registerdead_genderselector = 2131231003;
+			
+			// aapt resource value: 0x7f08011c
+			public const int registerdead_location_label = 2131231004;
+			
+			// aapt resource value: 0x7f08011d
+			public const int registerdead_locationbar = 2131231005;
+			
+			// aapt resource value: 0x7f08011e
+			public const int registerdead_save = 2131231006;
+			
+			// aapt resource value: 0x7f08011f
+			public const int registerdead_type_label = 2131231007;
+			
+			// aapt resource value: 0x7f080120
+			public const int RegisterUsageButton = 2131231008;
+			
+			// aapt resource value: 0x7f080121
+			public const int RegisterWasteButton = 2131231009;
+			
+			// aapt resource value: 0x7f080122
+			public const int saveButton = 2131231010;
+			
+			// aapt resource value: 0x7f080123
+			public const int sectionHeader = 2131231011;
+			
+			// aapt resource value: 0x7f080124
+			public const int shouldBeTerminatedButton = 2131231012;
+			
+			// aapt resource value: 0x7f080125
+			public const int show_statistics_button = 2131231013;
+			
+			// aapt resource value: 0x7f080126
+			public const int showDiagnoseDetailsBtn = 2131231014;
+			
+			// aapt resource value: 0x7f080127
+			public const int smallTextWithImageImageView = 2131231015;
+			
+			// aapt resource value: 0x7f080128
+			public const int smallTextWithImageView = 2131231016;
+			
+			// aapt resource value: 0x7f080129
+			public const int statisticsImages = 2131231017;
+			
+			// aapt resource value: 0x7f08012a
+			public const int statusbarview = 2131231018;
+			
+			// aapt resource value: 0x7f08012b
+			public const int Task_AssignedLabel = 2131231019;
+			
+			// aapt resource value: 0x7f08012c
+			public const int Task_AssignedTo = 2131231020;
+			
+			// aapt resource value: 0x7f08012d
+			public const int Task_Date = 2131231021;
+			
+			// aapt resource value: 0x7f08012e
+			public const int Task_DateLabel = 2131231022;
+			
+			// aapt resource value: 0x7f08012f
+			public const int Task_DoneBtn = 2131231023;
+			
+			// aapt resource value: 0x7f080130
+			public const int Task_Location = 2131231024;
+			
+			// aapt resource value: 0x7f080131
+			public const int Task_LocationLabel = 2131231025;
+			
+			// aapt resource value: 0x7f080132
+			public const int Task_Note = 2131231026;
+			
+			// aapt resource value: 0x7f080133
+			public const int Task_NoteLabel = 2131231027;
+			
+			// aapt resource value: 0x7f080134
+			public const int Task_Repeat = 2131231028;
+			
+			// aapt resource value: 0x7f080135
+			public const int Task_RepeatLabel = 2131231029;
+			
+			// aapt resource value: 0x7f080136
+			public const int Task_RepeatUntil = 2131231030;
+			
+			// aapt resource value: 0x7f080137
+			public const int Task_RepeatUntilLabel = 2131231031;
+			
+			// aapt resource value: 0x7f080138
+			public const int Task_Title = 2131231032;
+			
+			// aapt resource value: 0x7f080139
+			public const int Task_TitleLabel = 2131231033;
+			
+			// aapt resource value: 0x7f08013a
+			public const int taskAssignedUser = 2131231034;
+			
+			// aapt resource value: 0x7f08013b
+			public const int taskList = 2131231035;
+			
+			// aapt resource value: 0x7f08013c
+			public const int taskLocation = 2131231036;
+			
+			// aapt resource value: 0x7f08013d
+			public const int taskTitle = 2131231037;
+			
+			// aapt resource value: 0x7f08013e
+			public const int terminated = 2131231038;
+			
+			// aapt resource value: 0x7f08013f
+			public const int Text = 2131231039;
+			
+			// aapt resource value: 0x7f080140
+			public const int title = 2131231040;
+			
+			// aapt resource value: 0x7f080141
+			public const int titleTextView = 2131231041;
+			
+			// aapt resource value: 0x7f080142
+			public const int to_date = 2131231042;
+			
+			// aapt resource value: 0x7f080143
+			public const int treatmentDateLabel = 2131231043;
+			
+			// aapt resource value: 0x7f080144
+			public const int treatmentLocationLabel = 2131231044;
+			
+			// aapt resource value: 0x7f080145
+			public const int typeLabel = 2131231045;
+			
+			// aapt resource value: 0x7f080146
+			public const int wasteButton = 2131231046;
+			
+			// aapt resource value: 0x7f080147
+			public const int weighingAnimalTypeLabel = 2131231047;
+			
+			// aapt resource value: 0x7f080148
+			public const int weighingAnimalTypes = 2131231048;
+			
+			// aapt resource value: 0x7f080149
+			public const int weighingDate = 2131231049;
+			
+			// aapt resource value: 0x7f08014a
+			public const int weighingDateLabel = 2131231050;
+			
+			// aapt resource value: 0x7f08014b
+			public const int weighingGender = 2131231051;
+			
+			// aapt resource value: 0x7f08014c
+			public const int weighingGenderLabel = 2131231052;
+			
+			// aapt resource value: 0x7f08014d
+			public const int weighingLocationBar = 2131231053;
+			
+			// aapt resource value: 0x7f08014e
+			public const int weighingLocationLabel = 2131231054;
+			
+			// aapt resource value: 0x7f08014f
+			public const int weighingWeight = 2131231055;
+			
+			// aapt resource value: 0x7f080150
+			public const int weighingWeightLabel = 2131231056;
+			
+			// aapt resource value: 0x7f080151
+			public const int well = 2131231057;
+			
 			static Id()
 			{
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
@@ -1146,6 +1872,81 @@ namespace NordeRex.Android {
 			
 			// aapt resource value: 0x7f030022
 			public const int zxingscannerfragmentlayout = 2130903074;
+			
+			// aapt resource value: 0x7f030023
+			public const int ActionBarLayout = 2130903075;
+			
+			// aapt resource value: 0x7f030024
+			public const int Diagnose = 2130903076;
+			
+			// aapt resource value: 0x7f030025
+			public const int FLHelpOverlayLayout = 2130903077;
+			
+			// aapt resource value: 0x7f030026
+			public const int FodderUsageView = 2130903078;
+			
+			// aapt resource value: 0x7f030027
+			public const int HallActionBarLayout = 2130903079;
+			
+			// aapt resource value: 0x7f030028
+			public const int HallListLayout = 2130903080;
+			
+			// aapt resource value: 0x7f030029
+			public const int listHallItem = 2130903081;
+			
+			// aapt resource value: 0x7f03002a
+			public const int listLogItem = 2130903082;
+			
+			// aapt resource value: 0x7f03002b
+			public const int listNameWithAmountItem = 2130903083;
+			
+			// aapt resource value: 0x7f03002c
+			public const int listSectionHeaderItem = 2130903084;
+			
+			// aapt resource value: 0x7f03002d
+			public const int listSmallTextWithImageItem = 2130903085;
+			
+			// aapt resource value: 0x7f03002e
+			public const int listTextItemFarmList = 2130903086;
+			
+			// aapt resource value: 0x7f03002f
+			public const int listTextWithButtonAndImageItem = 2130903087;
+			
+			// aapt resource value: 0x7f030030
+			public const int ListTitleView = 2130903088;
+			
+			// aapt resource value: 0x7f030031
+			public const int listTreatmentItem = 2130903089;
+			
+			// aapt resource value: 0x7f030032
+			public const int MainMenuListItem = 2130903090;
+			
+			// aapt resource value: 0x7f030033
+			public const int PreparationListView = 2130903091;
+			
+			// aapt resource value: 0x7f030034
+			public const int PreparationSelectList = 2130903092;
+			
+			// aapt resource value: 0x7f030035
+			public const int RegisterTerminationLayout = 2130903093;
+			
+			// aapt resource value: 0x7f030036
+			public const int RegisterWeighingLayout = 2130903094;
+			
+			// aapt resource value: 0x7f030037
+			public const int task_list_item_single = 2130903095;
+			
+			// aapt resource value: 0x7f030038
+			public const int task_separator = 2130903096;
+			
+			// aapt resource value: 0x7f030039
+			public const int TaskListView = 2130903097;
+			
+			// aapt resource value: 0x7f03003a
+			public const int TerminationActionLayout = 2130903098;
+			
+			// aapt resource value: 0x7f03003b
+			public const int TreatmentActionLayout = 2130903099;
 			
 			static Layout()
 			{

@@ -1,6 +1,7 @@
 using Android.App;
 using Android.Content.PM;
 using Android.OS;
+using Android.Util;
 using Android.Views;
 using Android.Widget;
 using NordeRex.Android.Controls;
@@ -22,7 +23,7 @@ namespace NordeRex.Android
     [Activity(ScreenOrientation = ScreenOrientation.Portrait)]			
     public class StatisticsActivity : FlBaseActivity
     {
-        List<StatisticsViewModel> StatisticsItems;
+        List<NordeRex.Core.Shared.DAL.Model.StatisticsItem> StatisticsItems;
         protected override void OnCreate(Bundle bundle)
         {
             base.OnCreate(bundle);
@@ -76,7 +77,7 @@ namespace NordeRex.Android
 
                         // A null result means the download failed; an empty list just clears the
                         // layout and shows nothing.
-                        StatisticsItems = StatisticsHelper.DownloadStatistics(fromDatePicker.SelectedDate, toDatePicker.SelectedDate);
+                        StatisticsItems = NordeRex.Core.Shared.DAL.Model.StatisticsItem.GetStatistics(fromDatePicker.SelectedDate, toDatePicker.SelectedDate);
 
                         if (StatisticsItems == null)
                         {
@@ -98,15 +99,15 @@ namespace NordeRex.Android
 
                             // Items keyed "StatisticsText" carry UTF-8 text; every other item is
                             // treated as encoded image bytes.
-                            if (statVM.Key == "StatisticsText")
+                            if (statVM.Title == "StatisticsText")
                             {
-                                if (statVM.Content == null)
+                                if (statVM.ImageAsString == null)
                                     continue;
 
                                 // Views are created on the worker thread and only added on the UI
                                 // thread through RunOnUiThread.
                                 tv = new TextView(this);
-                                tv.Text = System.Text.UTF8Encoding.UTF8.GetString(statVM.Content);
+                                tv.Text = System.Text.UTF8Encoding.UTF8.GetString(Convert.FromBase64String(statVM.ImageAsString));
                                 RunOnUiThread(() => { imagesLayout.AddView(tv); });
                                 continue;
                             }
@@ -115,7 +116,7 @@ namespace NordeRex.Android
                             {
                                 // A null or undecodable image is logged and skipped, so one bad
                                 // item does not stop the rest.
-                                var stream = new MemoryStream(statVM.Content);
+                                var stream = new MemoryStream(Convert.FromBase64String(statVM.ImageAsString));
                                 iv = new ImageView(this);
                                 iv.SetImageDrawable(global::Android.Graphics.Drawables.Drawable.CreateFromStream(stream, null));
                                 var param2 = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent);

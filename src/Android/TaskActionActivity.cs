@@ -54,7 +54,7 @@ namespace NordeRex.Android
                 // RunOnUiThread.
                 new System.Threading.Thread(new System.Threading.ThreadStart(delegate()
                 {
-                    _farmTask.IsDone = true;
+                    _farmTask.Completed = DateTime.Now;
                     _farmTask.Save();
 
                     RunOnUiThread(() => progressDialog.Dismiss());

@@ -15,8 +15,8 @@ using NordeRex.Core.Shared.Language;
 namespace NordeRex.Android
 {
     /// <summary>
-    /// Lets the user decide a pending culling as recovered, dead or culled; each choice writes a
-    /// follow-up record and, for a stored row, marks the original for registering.
+    /// Lets the user decide a pending culling as recovered, dead or culled; each choice is saved on
+    /// the termination itself (and, for a treatment's culling, on the treatment).
     /// </summary>
     [Activity(ScreenOrientation = ScreenOrientation.Portrait)]
     public class TerminationActionActivity : FlBaseActivity
@@ -110,25 +110,7 @@ namespace NordeRex.Android
                 var progressDialog = ProgressDialog.Show(this, "", LanguageHelper.SharedHelper.GetText("Saving"), true);
                 new Thread(() =>
                 {
-                    // Reuses the original's id and unique identifier but copies only location and
-                    // diagnosis. Leaving TerminationsActionStepID unset is what separates "well"
-                    // from dead or culled.
-                    var newTermination = new Termination(_termination.ID, _termination.UniqueIdentifier)
-                    {
-                        CageNumber = _termination.CageNumber,
-                        CageRangeID = _termination.CageRangeID,
-                        DiagnoseID = _termination.DiagnoseID,
-                        HallID = _termination.HallID
-                    };
-                    newTermination.Save();
-
-                    // The original is flagged for registering only when it has a local id, i.e. it
-                    // was found by id rather than by GUID alone.
-                    if (_termination.ID > 0)
-                    {
-                        _termination.ToBeRegistered = true;
-                        _termination.Save();
-                    }
+                    _termination.Well(Reachability.IsNordeRexReachable());
 
                     progressDialog.Hide();
                     RunOnUiThread(() =>
@@ -145,21 +127,7 @@ namespace NordeRex.Android
                 var progressDialog = ProgressDialog.Show(this, "", LanguageHelper.SharedHelper.GetText("Saving"), true);
                 new Thread(() =>
                 {
-                    var newTermination = new Termination(_termination.ID, _termination.UniqueIdentifier)
-                    {
-                        CageNumber = _termination.CageNumber,
-                        CageRangeID = _termination.CageRangeID,
-                        DiagnoseID = _termination.DiagnoseID,
-                        HallID = _termination.HallID,
-                        TerminationsActionStepID = Dead.ID
-                    };
-                    newTermination.Save();
-
-                    if (_termination.ID > 0)
-                    {
-                        _termination.ToBeRegistered = true;
-                        _termination.Save();
-                    }
+                    _termination.Dead(Reachability.IsNordeRexReachable());
 
                     progressDialog.Hide();
                     RunOnUiThread(() =>
@@ -174,21 +142,7 @@ namespace NordeRex.Android
                 var progressDialog = ProgressDialog.Show(this, "", LanguageHelper.SharedHelper.GetText("Saving"), true);
                 new Thread(() =>
                 {
-                    var newTermination = new Termination(_termination.ID, _termination.UniqueIdentifier)
-                    {
-                        CageNumber = _termination.CageNumber,
-                        CageRangeID = _termination.CageRangeID,
-                        DiagnoseID = _termination.DiagnoseID,
-                        HallID = _termination.HallID,
-                        TerminationsActionStepID = Terminated.ID
-                    };
-                    newTermination.Save();
-
-                    if (_termination.ID > 0)
-                    {
-                        _termination.ToBeRegistered = true;
-                        _termination.Save();
-                    }
+                    _termination.HasBeenTerminated(Reachability.IsNordeRexReachable());
 
                     progressDialog.Hide();
                     RunOnUiThread(() =>

@@ -32,8 +32,6 @@ namespace NordeRex.Android
 			{
 				if(_steps == null && _treatment != null)
 				{
-					// The same list is later handed to CompleteCurrentStep through the field, so
-					// this getter must have run before a step is completed.
 					_steps = _treatment.NextTreatmentSteps();
 				}
 				return _steps;
@@ -171,26 +169,19 @@ namespace NordeRex.Android
 	            // UI thread; the extra thread only lets the progress dialog appear first.
 	            new System.Threading.Thread(new System.Threading.ThreadStart(delegate
                 {
-					OnUIThread(() => 
+					RunOnUiThread(() => 
 					{
                     // A treatment that has already been terminated cannot have a step completed;
                     // the user gets a toast and nothing is saved.
-                    if(_treatment.StepStatus == TreatmentStepStatus.IsTerminated)
+                    if(_treatment.TreatmentOutcomeID == (int)TreatmentOutcome.TreatmentOutcomes.Terminated)
                     {
                         progressDialog.Hide();
                         Toast.MakeText(this, LanguageHelper.SharedHelper.GetText("AfterTerminationTreatmentCantBeComplete"), ToastLength.Short).Show();
                     }
                     else
                     {
-						_treatment.CompleteCurrentStep(_steps);	
-						_treatment.Save();	
-                        // Completing a step can itself move the treatment to terminated; a
-                        // termination record is then written together with it.
-                        if (_treatment.StepStatus == TreatmentStepStatus.IsTerminated)
-                        {
-							new Termination(_treatment).SaveWithItems();
-                        }
-						ServiceHelper.SendLog ();
+						_treatment.Treated(Reachability.IsNordeRexReachable());
+						if (Reachability.IsNordeRexReachable()) Core.Shared.DAL.EntityManager.Instance.UploadAllUnsyncedEntities();
                         progressDialog.Hide();
 						Toast.MakeText(this, LanguageHelper.SharedHelper.GetText("Saved"), ToastLength.Short).Show();
                     }
@@ -203,22 +194,19 @@ namespace NordeRex.Android
 				var progressDialog = ProgressDialog.Show(this, "", LanguageHelper.SharedHelper.GetText("Saving"), true);
                 new System.Threading.Thread(new System.Threading.ThreadStart(delegate
                 {
-					OnUIThread(() => 
+					RunOnUiThread(() => 
 					{
                     // The same terminated guard as the treated button applies before marking the
                     // animal cured.
-                    if(_treatment.StepStatus == TreatmentStepStatus.IsTerminated)
+                    if(_treatment.TreatmentOutcomeID == (int)TreatmentOutcome.TreatmentOutcomes.Terminated)
                     {
                         progressDialog.Hide();
                         Toast.MakeText(this, LanguageHelper.SharedHelper.GetText("AfterTerminationTreatmentCantBeComplete"), ToastLength.Short).Show();
                     }
                     else
                     {
-                        // The cure is dated today at midnight, while the termination buttons use
-                        // the current time.
-                        _treatment.CompleteCompleteCure(DateTime.Today);
-                        _treatment.Save();
-						ServiceHelper.SendLog ();
+                        _treatment.Well(Reachability.IsNordeRexReachable());
+						if (Reachability.IsNordeRexReachable()) Core.Shared.DAL.EntityManager.Instance.UploadAllUnsyncedEntities();
                         progressDialog.Hide();
                         Toast.MakeText(this, LanguageHelper.SharedHelper.GetText("Saved"), ToastLength.Short).Show();
                     }
@@ -231,15 +219,11 @@ namespace NordeRex.Android
 				var progressDialog = ProgressDialog.Show(this, "", LanguageHelper.SharedHelper.GetText("Saving"), true);
                 new System.Threading.Thread(new System.Threading.ThreadStart(delegate
                 {
-					OnUIThread(() => 
+					RunOnUiThread(() => 
 					{
-                    // No terminated check here: the treatment is terminated, saved, then its
-                    // termination is marked destroyed and saved with its items.
-                    var termination = _treatment.Terminate(DateTime.Now);
-                    _treatment.Save();
-                    termination.AustaKillStatusId = AustaKillStatus.ID_DESTROYED;
-                    termination.SaveWithItems();
-						ServiceHelper.SendLog ();
+                    // No terminated check here: the treatment ends as dead and a death is saved.
+                    _treatment.Dead(Reachability.IsNordeRexReachable());
+						if (Reachability.IsNordeRexReachable()) Core.Shared.DAL.EntityManager.Instance.UploadAllUnsyncedEntities();
                     progressDialog.Hide();
 					Toast.MakeText(this, LanguageHelper.SharedHelper.GetText("Saved"), ToastLength.Short).Show();
 						});
@@ -251,14 +235,13 @@ namespace NordeRex.Android
 				var progressDialog = ProgressDialog.Show(this, "", LanguageHelper.SharedHelper.GetText("Saving"), true);
                 new System.Threading.Thread(new System.Threading.ThreadStart(delegate
                 {
-						OnUIThread(() => 
+						RunOnUiThread(() => 
 						{
 
-                    // Only the treatment is saved here. The returned termination is not saved,
-                    // which separates "should be culled" from the dead and culled buttons.
-                    var termination = _treatment.Terminate(DateTime.Now);
-                    _treatment.Save();
-						ServiceHelper.SendLog ();
+                    // The treatment ends and an open termination is saved, which separates
+                    // "should be culled" from the culled button.
+                    _treatment.ToBeTerminated(Reachability.IsNordeRexReachable());
+						if (Reachability.IsNordeRexReachable()) Core.Shared.DAL.EntityManager.Instance.UploadAllUnsyncedEntities();
                     progressDialog.Hide();
 						Toast.MakeText(this, LanguageHelper.SharedHelper.GetText("Saved"), ToastLength.Short).Show();
 
@@ -272,15 +255,11 @@ namespace NordeRex.Android
 				var progressDialog = ProgressDialog.Show(this, "", LanguageHelper.SharedHelper.GetText("Saving"), true);
                 new System.Threading.Thread(new System.Threading.ThreadStart(delegate
                 {
-						OnUIThread(() => 
+						RunOnUiThread(() => 
 						{
-                    // Does the same steps as the dead button, including marking the termination
-                    // destroyed.
-                    var termination = _treatment.Terminate(DateTime.Now);
-                    _treatment.Save();
-                    termination.AustaKillStatusId = AustaKillStatus.ID_DESTROYED;
-                    termination.SaveWithItems();
-						ServiceHelper.SendLog ();
+                    // The treatment ends and its termination is saved as done now.
+                    _treatment.IsTerminated(Reachability.IsNordeRexReachable());
+						if (Reachability.IsNordeRexReachable()) Core.Shared.DAL.EntityManager.Instance.UploadAllUnsyncedEntities();
                     progressDialog.Hide();
 					Toast.MakeText(this, LanguageHelper.SharedHelper.GetText("Saved"), ToastLength.Short).Show();
 

@@ -68,7 +68,7 @@ namespace NordeRex.Android
 			{
 				// Items are either treatments or terminations, and each kind opens its own action
 				// screen with both its ID and GUID.
-				if(treatment.Type == ItemType.Treatment)
+				if(treatment.Type == TreatmentType.Treatment)
 				{
 					var t = (Treatment)treatment;
 					var intent = new Intent(this, typeof(TreatmentActionActivity));
@@ -80,7 +80,7 @@ namespace NordeRex.Android
 				{
 					var terminationViewModel = (Termination)treatment;
 					var intent = new Intent(this, typeof(TerminationActionActivity));
-					intent.PutExtra("Termination", terminationViewModel.TerminationID);         
+					intent.PutExtra("TerminationID", terminationViewModel.TerminationID);         
 					intent.PutExtra("TerminationGUID", terminationViewModel.TerminationGUID);         
 					this.StartActivity(intent);
 				}

@@ -6,7 +6,6 @@ using Android.Widget;
 using NordeRex.Android.Helpers;
 using NordeRex.Core.Shared.DAL;
 using NordeRex.Core.Shared.DAL.Model;
-using NordeRex.Core.Shared.Remoting;
 using NordeRex.Core.Shared.Language;
 
 namespace NordeRex.Android.Controls

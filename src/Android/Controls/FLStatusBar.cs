@@ -9,7 +9,6 @@ using NordeRex.Android.Helpers;
 using NordeRex.Core.Shared.DAL;
 using NordeRex.Core.Shared.DAL.Model;
 using NordeRex.Core.Shared.Language;
-using NordeRex.Core.Shared.Remoting;
 using System;
 using System.Threading;
 

@@ -245,9 +245,9 @@ namespace NordeRex.Android.Helpers
 
 		public static string GetLocationString(ITreatment treatment)
 		{
-			// Only treatments and vaccinations look up the hall ID; other types resolve from the
-			// cage range and cage number alone.
-			Location location = treatment.Type == TreatmentType.TreatmentOrVaccination ? Location.GetLocation(treatment.HallID, treatment.CageRangeID, treatment.CageNumber) 
+			// Only treatments look up the hall ID; terminations resolve from the cage range and cage
+			// number alone.
+			Location location = treatment.Type == TreatmentType.Treatment ? Location.GetLocation(treatment.HallID, treatment.CageRangeID, treatment.CageNumber) 
 				: Location.GetLocation(null, treatment.CageRangeID, treatment.CageNumber);
 			
 			if (location != null)
