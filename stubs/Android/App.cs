@@ -17,7 +17,6 @@ namespace Android.App
     public sealed class ActivityAttribute : Attribute
     {
         public bool MainLauncher { get; set; }
-        public string Label { get; set; }
         public string Theme { get; set; }
         public ScreenOrientation ScreenOrientation { get; set; }
     }
