@@ -42,9 +42,16 @@ namespace NordeRex.Android
 						// Only the date part is stored, so one record stands for the whole day's
 						// total.
 						feedUsage.CreatedOn = datePicker.SelectedDate.Date;
-						// Parses on the worker thread; empty or non-numeric text throws there,
-						// with no catch, and the progress dialog is never dismissed.
-						feedUsage.Amount = decimal.Parse (amountField.Text);
+						// An amount that isn't a number toasts the error and saves nothing; a comma
+						// is read as the decimal point, whatever the device's culture.
+						decimal amount;
+						if (!decimal.TryParse (amountField.Text.Replace (',', '.'), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out amount))
+						{
+							RunOnUiThread(() => Toast.MakeText(this, LanguageHelper.SharedHelper.GetText("Error"), ToastLength.Short).Show());
+							dialog.Dismiss ();
+							return;
+						}
+						feedUsage.Amount = amount;
 						feedUsage.FarmID = Settings.GetSettings ().FarmID;
 						feedUsage.CreatedByUserID = Settings.GetSettings ().UserID;
 
