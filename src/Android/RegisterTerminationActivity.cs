@@ -128,6 +128,7 @@ namespace NordeRex.Android
                             termination.AnimalTypeID = animalType.AnimalTypeID;
                             termination.DueOn = today;
                             termination.AnimalGenderID = _genderSelector.SelectedGender;
+                            termination.AnimalCount = 1;
                             termination.CreatedOn = today;
                             termination.DiagnoseID = diagnose.DiagnoseID;
                             termination.CreatedByUserID = Settings.GetSettings().UserID;
@@ -205,6 +206,7 @@ namespace NordeRex.Android
                             termination.AnimalTypeID = animalType.AnimalTypeID;
                             termination.DueOn = today;
                             termination.AnimalGenderID = _genderSelector.SelectedGender;
+                            termination.AnimalCount = 1;
                             termination.CreatedOn = today;
                             termination.DiagnoseID = diagnose.DiagnoseID;
                             termination.CreatedByUserID = Settings.GetSettings().UserID;
