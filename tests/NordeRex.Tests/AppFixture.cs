@@ -28,6 +28,7 @@ namespace NordeRex.Tests
         {
             var console = Console.Value;
             Device.Stop();
+            Run(); // drops what the stopped app printed
             Reset();
             Environment.SetEnvironmentVariable("NORDEREX_SERVICE_VERSION", null);
             Host.NetworkOn = true;
