@@ -128,7 +128,7 @@ namespace NordeRex.AndroidHost
 
         bool Busy()
         {
-            if (_queue.Count > 0 || _busy != 0 || ZXing.Mobile.MobileBarcodeScanner.IsScanning) return true;
+            if (_queue.Count > 0 || _busy != 0) return true;
             lock (_dialogs) if (_dialogs.Any(d => d.IsShowing && d is ProgressDialog)) return true;
             return AnimationRunning;
         }

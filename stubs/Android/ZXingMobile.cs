@@ -13,9 +13,6 @@ namespace ZXing.Mobile
 
         public Context Context { get; }
 
-        /// <summary>True while a scan waits for the camera.</summary>
-        public static bool IsScanning => _pending != null;
-
         public Task<Result> Scan()
         {
             var pending = new TaskCompletionSource<Result>();
