@@ -90,7 +90,7 @@ namespace NordeRex.Android
                 {
 					decimal preparationAmount = -1;
 
-					if (Decimal.TryParse (amountField.Text, out preparationAmount))
+					if (Decimal.TryParse (amountField.Text.Replace (',', '.'), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out preparationAmount))
 					{
 						Intent result = new Intent (this, typeof(PreparationSelectListActivity));
 						result.PutExtra ("Mode", (int)_preparationModel.Mode);

@@ -99,8 +99,8 @@ namespace NordeRex.Tests
 
             _app.Run("tap estimatedUsageButton", "item listView 0");
             Assert.Contains("toast: " + Text("Error"), _app.Run("type pa_usageField lots", "tap pa_SaveButton"));
-            _app.Run("type pa_usageField 450", "tap pa_SaveButton", "back");
-            Assert.Equal(450m, _app.Service.Data.FarmPreparations.Single(p => p.FarmPreparationID == 1).Amount);
+            _app.Run("type pa_usageField 450,5", "tap pa_SaveButton", "back");
+            Assert.Equal(450.5m, _app.Service.Data.FarmPreparations.Single(p => p.FarmPreparationID == 1).Amount);
 
             _app.Run("tap wasteButton", "item listView 1", "type pa_usageField 15", "tap pa_SaveButton", "back");
             Assert.Equal(15m, _app.Service.Data.FarmPreparationWastes.Single(w => w.FarmPreparationID == 2).Amount);
