@@ -34,13 +34,14 @@ namespace NordeRex.AndroidHost
                 folder = Path.GetDirectoryName(folder.TrimEnd(Path.DirectorySeparatorChar));
             if (folder == null) { Console.Error.WriteLine("No Properties/AndroidManifest.xml above " + here); return 1; }
             // The app's own prints go to standard error, as logcat would show them; the screen keeps standard output.
-            var screen = Console.Out;
+            var screen = new StreamWriter(Console.OpenStandardOutput(), new System.Text.UTF8Encoding(false)) { AutoFlush = true }; // UTF-8 in and out whatever LANG names (da_DK gave ASCII)
             Console.SetOut(Console.Error);
             var console = new DeviceConsole(new Device(app, folder), screen);
             console._device.Launch();
             console._device.WaitIdle();
             string line;
-            while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
+            var input = new StreamReader(Console.OpenStandardInput(), new System.Text.UTF8Encoding(false));
+            while ((line = input.ReadLine()) != null && line.Trim() != "quit")
                 console.Execute(line);
             return 0;
         }
