@@ -84,12 +84,12 @@ namespace NordeRex.Android.Helpers
 						}
 					}
 
-					// An "all" flag clears the matching ID so that the flag and the ID never both
-					// describe the location.
+					// All halls point at the farm's "[ALL]" hall, so the treatment is listed and synced
+					// under it; all rows and all cages clear the matching ID.
 					if (location.AllHalls)
 					{
 						treatment.IsAllHallsSelected = true;
-						treatment.HallID = null;
+						treatment.HallID = Hall.GetAllHall()?.HallID;
 					}
 					else if (location.Hall != null)
 					{
