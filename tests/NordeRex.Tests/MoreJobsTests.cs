@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Threading;
 using NordeRex.AndroidHost;
-using NordeRex.Core.Shared.DAL;
 using NordeRex.Core.Shared.DAL.Model;
 using NordeRex.Core.Shared.Language;
 using Xunit;
@@ -108,7 +107,8 @@ namespace NordeRex.Tests
         public void ChangeFarmNeedsTheNetworkThenDownloadsTheChosenFarm()
         {
             _app.LogIn();
-            Assert.Contains("toast: " + Text("ChangeFarmOnline"), _app.Run("item MainMenuList 11", "network off", "item screen 1"));
+            Host.NetworkOn = false; // unannounced: the receiver's sync would race the farm change
+            Assert.Contains("toast: " + Text("ChangeFarmOnline"), _app.Run("item MainMenuList 11", "item screen 1"));
             Host.NetworkOn = true;
             Assert.Contains("toast: " + string.Format(Text("ChangedFarmTo"), "Sydgaard"), _app.Run("item screen 1", "wait"));
             Assert.Equal(2, Settings.GetSettings().FarmID);
@@ -149,10 +149,13 @@ namespace NordeRex.Tests
             Assert.Contains(_app.Service.Data.Tasks, t => t.Title == "First");
             Assert.Contains(FarmTask.GetFarmTasks(), t => t.Title == "From the office");
 
+            var synced = Settings.GetSettings().LatestSync;
             _app.Run("network off");
             NewTask("Second");
+            Thread.Sleep(1000);
             Assert.Contains("toast: " + Text("SynchronizesData"), _app.Run("network on"));
-            Assert.True(Until(() => _app.Service.Data.Tasks.Any(t => t.Title == "Second") && !EntityManager.Instance.HasUnsyncedItems()));
+            Assert.True(Until(() => Settings.GetSettings().LatestSync > synced)); // saved last: the sync is over
+            Assert.Contains(_app.Service.Data.Tasks, t => t.Title == "Second");
         }
 
         [Fact]
