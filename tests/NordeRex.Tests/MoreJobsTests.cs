@@ -27,11 +27,10 @@ namespace NordeRex.Tests
             return condition();
         }
 
-        /// <summary>Creates a task offline (no upload) as the farm hand would.</summary>
-        string NewTask(string title, params string[] more)
+        /// <summary>Creates a task from the main menu as the farm hand would, back on the main menu after.</summary>
+        string NewTask(string title)
         {
-            return _app.Run(new[] { "item MainMenuList 2", "tap createTaskButton", "type CreateTask_Title " + title, "tap CreateTask_AssignedTo", "choose 1" }
-                .Concat(more).Concat(new[] { "tap CreateTask_CreateBtn", "wait", "back" }).ToArray());
+            return _app.Run("item MainMenuList 2", "tap createTaskButton", "type CreateTask_Title " + title, "tap CreateTask_AssignedTo", "choose 1", "tap CreateTask_CreateBtn", "wait", "back");
         }
 
         [Fact]
@@ -45,7 +44,7 @@ namespace NordeRex.Tests
             Assert.Contains("toast: " + Text("DateError"), _app.Run("tap from_date", "date " + DateTime.Today.AddDays(1).ToString("yyyy-MM-dd"), "tap show_statistics_button", "wait"));
 
             _app.Service.Data.Farms.Single(f => f.FarmID == 1).Deleted = true;
-            Assert.Contains("toast: " + Text("DownloadingStatisticsError"), _app.Run("tap from_date", "date 2026-01-01", "tap show_statistics_button", "wait"));
+            Assert.Contains("toast: " + Text("DownloadingStatisticsError"), _app.Run("tap from_date", "date " + DateTime.Today.AddDays(-7).ToString("yyyy-MM-dd"), "tap show_statistics_button", "wait"));
 
             _app.Start();
             _app.LogIn("67890");
