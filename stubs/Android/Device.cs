@@ -110,8 +110,8 @@ namespace NordeRex.AndroidHost
         }
 
         /// <summary>
-        /// Waits until the UI thread has nothing to do, no progress dialog shows, no sync animation
-        /// runs and no scan waits, for a quarter of a second in a row (at most the timeout).
+        /// Waits until the UI thread has nothing to do, no progress dialog shows and no animation
+        /// list (the sync icon) runs, for a quarter of a second in a row (at most the timeout).
         /// </summary>
         public bool WaitIdle(int timeoutMs = 60000)
         {
@@ -130,13 +130,11 @@ namespace NordeRex.AndroidHost
         {
             if (_queue.Count > 0 || _busy != 0) return true;
             lock (_dialogs) if (_dialogs.Any(d => d.IsShowing && d is ProgressDialog)) return true;
-            return AnimationRunning;
+            lock (Animations) return Animations.Any(a => a.IsRunning);
         }
 
-        /// <summary>Set by whoever starts an animation the device should wait for.</summary>
-        public static bool AnimationRunning => Animations.Any(a => a.IsRunning);
-
-        internal static readonly List<AnimationDrawable> Animations = new List<AnimationDrawable>();
+        /// <summary>Every animation list the device has loaded; a running one keeps it busy.</summary>
+        static readonly List<AnimationDrawable> Animations = new List<AnimationDrawable>();
 
         void Print(string line) => Output?.Invoke(line);
 
