@@ -52,8 +52,9 @@ namespace NordeRex.Android
 							return;
 						}
 						feedUsage.Amount = amount;
-						feedUsage.FarmID = Settings.GetSettings ().FarmID;
-						feedUsage.CreatedByUserID = Settings.GetSettings ().UserID;
+						var settings = Settings.GetSettings ();
+						feedUsage.FarmID = settings.FarmID;
+						feedUsage.CreatedByUserID = settings.UserID;
 
 						feedUsage.Save (Reachability.IsNordeRexReachable ());
 						Insights.Track ("Daily feed logged", new System.Collections.Generic.Dictionary<string, string> { { "Amount", feedUsage.Amount.ToString() } });
