@@ -28,7 +28,9 @@ namespace NordeRex.AndroidHost
         public static int Main(string[] args)
         {
             var here = AppDomain.CurrentDomain.BaseDirectory;
-            var app = Assembly.LoadFrom(Path.Combine(here, args.Length > 0 ? args[0] : "NordeRex.Android.dll"));
+            Host.NetworkOn = !args.Contains("--network-off"); // the device may start offline, before the app first looks
+            var dll = args.FirstOrDefault(a => !a.StartsWith("--"));
+            var app = Assembly.LoadFrom(Path.Combine(here, dll ?? "NordeRex.Android.dll"));
             var folder = here;
             while (folder != null && !File.Exists(Path.Combine(folder, "Properties", "AndroidManifest.xml")))
                 folder = Path.GetDirectoryName(folder.TrimEnd(Path.DirectorySeparatorChar));
