@@ -45,6 +45,10 @@ namespace NordeRex.Tests
             Assert.False(Location.GetLocationByNumbers("Hall 2", "A", "21").IsValid);
             Assert.False(Location.GetLocationByNumbers("", "A", "12").IsValid);
 
+            var row = Location.GetLocationByNumbers("Hall 2", "A", "All");
+            Assert.True(row.IsValid && row.AllCages);
+            Assert.Equal(1, row.CageRange.CageRangeID);
+
             var all = Location.GetLocationByNumbers("All", null, "All");
             Assert.True(all.IsValid && all.AllHalls && all.AllRows && all.AllCages);
         }

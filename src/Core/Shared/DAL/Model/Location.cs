@@ -79,10 +79,8 @@ namespace NordeRex.Core.Shared.DAL.Model
 
                         if (cageValue == allString)
                         {
-                            // The cage argument is compared to the literal 'Alle', so this branch
-                            // matches rows only when the localized "All" text equals 'Alle'.
-                            query = "SELECT * FROM CageRange WHERE UPPER(RowName) = UPPER(?) AND HallID = ? AND ? = 'Alle' AND Deleted = 0";
-                            args = new object[] { rowValue, location.Hall.HallID, cageValue };
+                            query = "SELECT * FROM CageRange WHERE UPPER(RowName) = UPPER(?) AND HallID = ? AND ? = ? AND Deleted = 0";
+                            args = new object[] { rowValue, location.Hall.HallID, cageValue, allString };
                         }
                         else
                         {
