@@ -96,12 +96,12 @@ namespace NordeRex.Android
 						return;
 					}
 					
-                    // The form is not reset after saving.
 					weighing.Weigh(Reachability.IsNordeRexReachable());
 						if (Reachability.IsNordeRexReachable()) Core.Shared.DAL.EntityManager.Instance.UploadAllUnsyncedEntities();
 						RunOnUiThread(() => 
 						{
 					progressDialog.Hide();
+					ResetView();
 						});
 						Toast.MakeText(this, LanguageHelper.SharedHelper.GetText("Saved"), ToastLength.Short).Show();
 					

@@ -74,6 +74,7 @@ namespace NordeRex.Tests
 
             _app.Run(new[] { "type weighingWeight 1850" }.Concat(Location("weighingLocationBar", "Hall B", "1", "3")).ToArray());
             Assert.Contains("toast: " + Text("Saved"), _app.Run("tap buttonSaveWeighing"));
+            Assert.Contains("weighingWeight EditText \"\"", _app.Run("show"));
             var weighing = _app.Service.Data.Weighings.Single();
             Assert.Equal(new int?[] { 1850, 2, 2, 3, 3, 1 }, new int?[] { weighing.Weight, weighing.AnimalTypeID, weighing.AnimalGenderID, weighing.CageRangeID, weighing.CageNumber, weighing.FarmID });
         }
