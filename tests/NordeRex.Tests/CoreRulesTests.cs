@@ -146,6 +146,62 @@ namespace NordeRex.Tests
         }
 
         [Fact]
+        public void TreatedCompletesOnlyTheOpenStepsOfTheCurrentNumber()
+        {
+            var treatment = Treatment.Create();
+            treatment.Save(false);
+            var rejected = TreatmentStep.Create(treatment.TreatmentGUID);
+            (rejected.StepNumber, rejected.DueOn, rejected.RejectedOn, rejected.RejectedByUserID) = (1, DateTime.Now, DateTime.Now, 3);
+            rejected.Save(0, false);
+            var open = TreatmentStep.Create(treatment.TreatmentGUID);
+            (open.StepNumber, open.DueOn) = (1, DateTime.Now);
+            open.Save(0, false);
+
+            treatment.Treated(false);
+            var steps = treatment.GetTreatmentSteps();
+            Assert.Null(steps.Single(s => s.TreatmentStepGUID == rejected.TreatmentStepGUID).CompletedByUserID);
+            Assert.Equal(7, steps.Single(s => s.TreatmentStepGUID == open.TreatmentStepGUID).CompletedByUserID);
+            Assert.Equal(1, treatment.TreatmentOutcomeID);
+        }
+
+        [Fact]
+        public void LookupsGoByGuidOrAServerIdAndSkipDeletedRows()
+        {
+            Db.InsertAll(new object[]
+            {
+                new Treatment { TreatmentGUID = "t1" }, new Treatment { TreatmentGUID = "t2" }, new Treatment { TreatmentGUID = "t3", TreatmentID = 40, Deleted = true },
+                new Termination { TerminationGUID = "m1" }, new Termination { TerminationGUID = "m2" }, new Termination { TerminationGUID = "m3", TerminationID = 40, Deleted = true },
+                new FarmTask { TaskGUID = "f1" }, new FarmTask { TaskGUID = "f2" }, new FarmTask { TaskGUID = "f3", TaskID = 40, Deleted = true },
+            });
+            Assert.Equal("t2", Treatment.GetTreatment(0, "t2").TreatmentGUID);
+            Assert.Equal("m2", Termination.GetTermination(0, "m2").TerminationGUID);
+            Assert.Equal("f2", FarmTask.GetTask(0, "f2").TaskGUID);
+            Assert.Null(Treatment.GetTreatment(40, null));
+            Assert.Null(Termination.GetTermination(40, null));
+            Assert.Null(FarmTask.GetTask(40, null));
+        }
+
+        [Fact]
+        public void TasksSavedOfflineOnOneDayAreAllKeptAndDeletedOnesAreNotListed()
+        {
+            foreach (var title in new[] { "A", "B" })
+            {
+                var task = FarmTask.Create();
+                task.Title = title;
+                task.Save(false);
+            }
+            Db.InsertAll(new[]
+            {
+                new FarmTask { TaskGUID = "gone", Title = "C", Date = DateTime.Now.AddDays(-1), Deleted = true },
+                new FarmTask { TaskGUID = "gone2", Title = "D", Date = DateTime.Now, Deleted = true },
+            });
+
+            Assert.Equal(new[] { "A", "B" }, FarmTask.GetAllUnsynced().Select(t => t.Title).OrderBy(t => t));
+            Assert.Equal(new[] { "A", "B" }, FarmTask.GetTaskListToday().Select(t => t.Title).OrderBy(t => t));
+            Assert.Empty(FarmTask.GetTaskListOverDue());
+        }
+
+        [Fact]
         public void EnumerableComparerOrdersElementWiseWithPrefixFirst()
         {
             var comparer = new EnumerableComparer<int>();

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Text;
+using System.Threading.Tasks;
 using NordeRex.Core.Shared.DAL;
 using NordeRex.Core.Shared.DAL.Model;
 using NordeRex.Core.Shared.SAL;
@@ -135,6 +136,31 @@ namespace NordeRex.Tests
             Assert.Equal(2, _service.Data.Treatments.Single(t => t.TreatmentGUID == treatment.TreatmentGUID).TreatmentID);
             Assert.Equal(new[] { 2, 2 }, _service.Data.TreatmentSteps.Where(s => s.TreatmentGUID == treatment.TreatmentGUID).Select(s => s.TreatmentID));
             Assert.Equal(900, _service.Data.Weighings.Single().Weight);
+        }
+
+        [Fact]
+        public void AnUploadAloneKeepsTheServersTaskId()
+        {
+            var settings = LogIn();
+            var task = FarmTask.Create();
+            task.Title = "Offline";
+            task.Save(false);
+
+            settings.Upload();
+            Assert.Equal(3, Db.Find<FarmTask>(task.TaskGUID).TaskID);
+        }
+
+        [Fact]
+        public void AnAsyncLoginCallsBackWithTheWrapperOrFaults()
+        {
+            LogIn();
+            var wrapper = new TaskCompletionSource<LoginWrapper>();
+            RestUser.LoginAsync("12345", wrapper.SetResult);
+            Assert.True(wrapper.Task.Wait(10000));
+            Assert.Equal(1, wrapper.Task.Result.User.UserID);
+
+            var refused = RestApiClient.ExecuteAsync<LoginWrapper>(new RestSharp.RestRequest("user?CHRNumber=11111"), _ => wrapper.SetResult(null));
+            Assert.IsType<System.Runtime.Remoting.ServerException>(Assert.Throws<AggregateException>(() => refused.Wait(10000)).InnerException);
         }
 
         [Fact]

@@ -23,8 +23,8 @@ namespace NordeRex.Core.Shared.DAL
         private static readonly object SyncRoot = new object();
 
         /// <summary>
-        /// Static guard against a second upload pass starting while one is running; it is a plain
-        /// bool, not a lock.
+        /// Static guard against a second upload pass starting while one is running; it is checked and
+        /// set under SyncRoot.
         /// </summary>
         private static bool _isUpdatingInBackground;
 
@@ -336,29 +336,37 @@ namespace NordeRex.Core.Shared.DAL
         }
 
         /// <summary>
-        /// Returns at once if another upload is already running. If any upload throws, the flag
-        /// stays true and later calls skip uploading.
+        /// Returns at once if another upload is already running. The flag is cleared again even
+        /// when an upload throws.
         /// </summary>
         public void UploadAllUnsyncedEntities()
         {
-            if (EntityManager._isUpdatingInBackground)
+            lock (SyncRoot)
             {
-                return;
+                if (EntityManager._isUpdatingInBackground)
+                {
+                    return;
+                }
+
+                EntityManager._isUpdatingInBackground = true;
             }
 
-            EntityManager._isUpdatingInBackground = true;
-
-            FodderUsage.UploadAllUnsynced();
-            FarmPreparation.UploadAllUnsynced();
-            FarmPreparationWaste.UploadAllUnsynced();
-            TreatmentStep.UploadAllUnsynced();
-            Treatment.UploadAllUnsynced();
-            Termination.UploadAllUnsynced();
-            Death.UploadAllUnsynced();
-            FarmTask.UploadAllUnsynced();
-            Weighing.UploadAllUnsynced();
-
-            EntityManager._isUpdatingInBackground = false;
+            try
+            {
+                FodderUsage.UploadAllUnsynced();
+                FarmPreparation.UploadAllUnsynced();
+                FarmPreparationWaste.UploadAllUnsynced();
+                TreatmentStep.UploadAllUnsynced();
+                Treatment.UploadAllUnsynced();
+                Termination.UploadAllUnsynced();
+                Death.UploadAllUnsynced();
+                FarmTask.UploadAllUnsynced();
+                Weighing.UploadAllUnsynced();
+            }
+            finally
+            {
+                EntityManager._isUpdatingInBackground = false;
+            }
         }
 
         /// <summary>

@@ -85,9 +85,22 @@ namespace NordeRex.Core.Shared.SAL
 	    {
             var tcs = new TaskCompletionSource<T>();
             
-            // The status code and transport errors are not checked here. The task completes with
-            // whatever Data holds, which may be null.
-            Client.ExecuteAsync<T>(request, response => tcs.SetResult(response.Data));
+            // Transport errors and status codes are checked as in Execute: a failure faults the task
+            // and the callback is not called; otherwise the callback gets the data first.
+            Client.ExecuteAsync<T>(request, response =>
+            {
+                if (response.ErrorException != null)
+                    tcs.SetException(new ApplicationException("Error retrieving response.  Check inner details for more info.", response.ErrorException));
+                else if (response.StatusCode != System.Net.HttpStatusCode.Accepted
+                    && response.StatusCode != System.Net.HttpStatusCode.OK
+                    && response.StatusCode != System.Net.HttpStatusCode.Created)
+                    tcs.SetException(new System.Runtime.Remoting.ServerException("Got StatusCode: " + response.StatusCode));
+                else
+                {
+                    callback(response.Data);
+                    tcs.SetResult(response.Data);
+                }
+            });
 
             return tcs.Task;
 	    }

@@ -138,7 +138,7 @@ namespace NordeRex.Core.Shared.DAL.Model
                 AnimalGenderID = treatment.AnimalGenderID,
                 AnimalTypeID = treatment.AnimalTypeID,
                 AnimalCount = treatment.AnimalCount,
-                CageRangeID = treatment.CageRangeID ?? 0,
+                CageRangeID = treatment.CageRangeID,
                 CageNumber = treatment.CageNumber,
                 Deleted = false,
                 DiagnoseID = treatment.DiagnoseID,

@@ -147,8 +147,8 @@ namespace NordeRex.Core.Shared.DAL.Model
         }
 
         /// <summary>
-        /// Overdue means dated before today, not completed and not archived; a Completed of
-        /// DateTime.MinValue counts as not completed.
+        /// Overdue means dated before today, not deleted, not completed and not archived; a
+        /// Completed of DateTime.MinValue counts as not completed.
         /// </summary>
         public static List<FarmTask> GetTaskListOverDue()
         {
@@ -156,8 +156,7 @@ namespace NordeRex.Core.Shared.DAL.Model
 
             var farmTaskList = GetFarmTasks();
 
-            // Deleted tasks are not filtered out here, since GetFarmTasks reads every row.
-            foreach (var t in farmTaskList.Where(t => t.Date.Date < DateTime.Now.Date && (!t.Completed.HasValue || t.Completed.Value == DateTime.MinValue) && !t.Archived))
+            foreach (var t in farmTaskList.Where(t => !t.Deleted && t.Date.Date < DateTime.Now.Date && (!t.Completed.HasValue || t.Completed.Value == DateTime.MinValue) && !t.Archived))
             {
                 result.Add(t);
             }
@@ -174,7 +173,7 @@ namespace NordeRex.Core.Shared.DAL.Model
 
             var farmTaskList = GetFarmTasks();
 
-            foreach (var t in farmTaskList.Where(t => t.Date.Date == DateTime.Now.Date && (!t.Completed.HasValue || t.Completed.Value == DateTime.MinValue) && !t.Archived))
+            foreach (var t in farmTaskList.Where(t => !t.Deleted && t.Date.Date == DateTime.Now.Date && (!t.Completed.HasValue || t.Completed.Value == DateTime.MinValue) && !t.Archived))
             {
                 result.Add(t);
             }
@@ -191,7 +190,7 @@ namespace NordeRex.Core.Shared.DAL.Model
 
             var farmTaskList = GetFarmTasks();
 
-            foreach (var t in farmTaskList.Where(t => t.Date.Date == DateTime.Now.Date.AddDays(1) && (!t.Completed.HasValue || t.Completed.Value == DateTime.MinValue) && !t.Archived))
+            foreach (var t in farmTaskList.Where(t => !t.Deleted && t.Date.Date == DateTime.Now.Date.AddDays(1) && (!t.Completed.HasValue || t.Completed.Value == DateTime.MinValue) && !t.Archived))
             {
                 result.Add(t);
             }
@@ -201,9 +200,9 @@ namespace NordeRex.Core.Shared.DAL.Model
 
         public static FarmTask GetTask(int taskId, string taskGuid)
         {
-            // SQL binds AND before OR, so the Deleted check applies only to the GUID match; a
-            // TaskID match is returned even when deleted.
-            string query = "SELECT * FROM FarmTask WHERE TaskID = ? OR TaskGUID = ? AND Deleted = 0";
+            // An ID of 0 belongs to every task not yet synced, so only a server ID above 0 is
+            // matched; the Deleted check applies to both matches.
+            string query = "SELECT * FROM FarmTask WHERE ((TaskID > 0 AND TaskID = ?) OR TaskGUID = ?) AND Deleted = 0";
 
             return EntityManager.Instance.Db.Query<FarmTask>(query, new object[] { taskId, taskGuid }).FirstOrDefault();
         }
@@ -242,13 +241,13 @@ namespace NordeRex.Core.Shared.DAL.Model
         {
             this.NeedsSync = true;
 
-            // make sure to not have any other tasks with the same date
+            // make sure to not have any other tasks of the same group with the same date
             var unsyncedFarmTaskCollection = GetAllUnsynced();
-            // Any other unsynced task created on the same day is deleted first, so at most one
-            // unsynced task per creation date remains.
+            // Any other unsynced task of the same group created on the same day is deleted first, so
+            // at most one unsynced task per group and creation date remains.
             foreach (var farmTask in unsyncedFarmTaskCollection)
             {
-                if (farmTask.CreatedOn.Date == this.CreatedOn.Date) {
+                if (farmTask.GroupingIdentifier == this.GroupingIdentifier && farmTask.CreatedOn.Date == this.CreatedOn.Date) {
                     EntityManager.Instance.Db.Delete<FarmTask>(farmTask.TaskGUID);
                 }   
             }
@@ -285,9 +284,9 @@ namespace NordeRex.Core.Shared.DAL.Model
                 var result = RestFarmTask.Submit(farmTask);
                 if (result != null)
                 {
-                    // The local object, not the server result, is marked synced and written back.
-                    farmTask.NeedsSync = false;
-                    EntityManager.Instance.Db.InsertOrReplace(farmTask);
+                    // The server result, with its task id, replaces the local row, as in Save.
+                    result.NeedsSync = false;
+                    EntityManager.Instance.Db.InsertOrReplace(result);
                 }
             }
         }

@@ -67,7 +67,7 @@ namespace NordeRex.Core.Shared.DAL.Model
                 AnimalGenderID = treatment.AnimalGenderID,
                 AnimalTypeID = treatment.AnimalTypeID,
                 CageNumber = treatment.CageNumber,
-                CageRangeID = treatment.CageRangeID ?? 0,
+                CageRangeID = treatment.CageRangeID,
                 AnimalCount = treatment.AnimalCount,
                 Deleted = false,
                 DiagnoseID = treatment.DiagnoseID,
@@ -79,9 +79,9 @@ namespace NordeRex.Core.Shared.DAL.Model
 
         public static Termination GetTermination(int terminationtId, string terminationGuid)
         {
-            // AND binds tighter than OR, so a match on TerminationID is returned even when Deleted
-            // is set.
-            return (from t in EntityManager.Instance.Db.Query<Termination>("SELECT * FROM Termination WHERE TerminationID = ? OR TerminationGUID = ? AND Deleted = 0", terminationtId, terminationGuid) select t).FirstOrDefault();
+            // An ID of 0 belongs to every termination not yet synced, so only a server ID above 0 is
+            // matched; the Deleted filter applies to both matches.
+            return (from t in EntityManager.Instance.Db.Query<Termination>("SELECT * FROM Termination WHERE ((TerminationID > 0 AND TerminationID = ?) OR TerminationGUID = ?) AND Deleted = 0", terminationtId, terminationGuid) select t).FirstOrDefault();
         }
 
         public static List<Termination> GetTerminations(int hallId = 0)
@@ -158,7 +158,7 @@ namespace NordeRex.Core.Shared.DAL.Model
             d.AnimalGenderID = AnimalGenderID;
             d.AnimalTypeID = AnimalTypeID;
             d.CageNumber = CageNumber;
-            d.CageRangeID = CageRangeID ?? 0;
+            d.CageRangeID = CageRangeID;
             d.AnimalCount = AnimalCount;
             d.DiagnoseID = DiagnoseID;
             d.Deleted = false;

@@ -90,6 +90,7 @@ namespace NordeRex.Core.Shared.DAL.Model
                 AnimalGenderID = original.AnimalGenderID,
                 AnimalTypeID = original.AnimalTypeID,
                 CageRangeID = original.CageRangeID,
+                HallID = original.HallID,
                 RowName = original.RowName,
                 CageNumber = original.CageNumber,
                 CreatedByUserID = original.CreatedByUserID,
@@ -155,8 +156,8 @@ namespace NordeRex.Core.Shared.DAL.Model
         }
 
         /// <summary>
-        /// Returns every step carrying the lowest open step number, since several preparations can
-        /// be due on the same step.
+        /// Returns every open step carrying the lowest open step number, since several preparations
+        /// can be due on the same step.
         /// </summary>
         public List<TreatmentStep> NextTreatmentSteps()
         {
@@ -166,7 +167,7 @@ namespace NordeRex.Core.Shared.DAL.Model
             var futureStepsList = futureSteps as IList<TreatmentStep> ?? futureSteps.ToList();
             if (!futureStepsList.Any()) return new List<TreatmentStep>();
             var currentStep = futureStepsList.Min(s => s.StepNumber);
-            return steps.Where(s => s.StepNumber == currentStep).ToList();
+            return futureStepsList.Where(s => s.StepNumber == currentStep).ToList();
         }
 
         public DateTime? LastTreatmentStepDateTime()
@@ -422,8 +423,9 @@ namespace NordeRex.Core.Shared.DAL.Model
         #region Getters
         public static Treatment GetTreatment(int treatmentId, string treatmentGuid)
         {
-            // SQL binds AND tighter than OR, so the Deleted filter applies only to the GUID match.
-            string query = "SELECT * FROM Treatment WHERE TreatmentID = ? OR TreatmentGUID = ? AND Deleted = 0";
+            // An ID of 0 belongs to every treatment not yet synced, so only a server ID above 0 is
+            // matched; the Deleted filter applies to both matches.
+            string query = "SELECT * FROM Treatment WHERE ((TreatmentID > 0 AND TreatmentID = ?) OR TreatmentGUID = ?) AND Deleted = 0";
             return EntityManager.Instance.Db.Query<Treatment>(query, new object[] { treatmentId, treatmentGuid }).FirstOrDefault();
         }
 
