@@ -101,11 +101,11 @@ namespace NordeRex.Android
                         // Builds the localized heading, then one missing field per line, e.g.
                         // "heading:\nDate\nCount\n".
                         issueString = invalidValidations.Select(l => l.Key).Aggregate(LanguageHelper.SharedHelper.GetText("FollowingFieldsMissingOrWrongInput") + ":\n", (current, issue) => current + issue + "\n");
-                        // The dialog is hidden from the worker thread while the toast goes through
-                        // RunOnUiThread; the early return skips the save loop and the reset.
-                        progressDialog.Hide();
+                        // The dialog is dismissed and the toast shown through RunOnUiThread; the
+                        // early return skips the save loop and the reset.
                         RunOnUiThread(() =>
                         {
+                            progressDialog.Dismiss();
                             Toast.MakeText(this, issueString, ToastLength.Short).Show();
                         });
                         return;
@@ -141,12 +141,15 @@ namespace NordeRex.Android
                             RunOnUiThread(() => { Toast.MakeText(this, issueString, ToastLength.Long).Show(); });
                             global::Android.Util.Log.Error("", error);
                             Log.Error("", error);
+                            // A failed row ends the save: no "Saved" toast, and the form is kept.
+                            RunOnUiThread(progressDialog.Dismiss);
+                            return;
                         }
                     }
 
-                    progressDialog.Hide();
                     RunOnUiThread(() =>
                     {
+                        progressDialog.Dismiss();
                         Toast.MakeText(this, LanguageHelper.SharedHelper.GetText("Saved"), ToastLength.Short).Show();
                     });
 
@@ -185,9 +188,9 @@ namespace NordeRex.Android
                     if (invalidValidations.Any())
                     {
                         issueString = invalidValidations.Select(l => l.Key).Aggregate(LanguageHelper.SharedHelper.GetText("FollowingFieldsMissingOrWrongInput") + ":\n", (current, issue) => current + issue + "\n");
-                        progressDialog.Hide();
                         RunOnUiThread(() =>
                         {
+                            progressDialog.Dismiss();
                             Toast.MakeText(this, issueString, ToastLength.Short).Show();
                         });
                         return;
@@ -214,18 +217,19 @@ namespace NordeRex.Android
                         }
                         catch (Exception ex)
                         {
-                            // issueString is captured by the toast lambda and overwritten on each
-                            // failure, so a queued toast may show the text of a later error.
                             issueString = "error ocurred: " + ex.Message + "\n\n" + ex.StackTrace;
                             RunOnUiThread(() => { Toast.MakeText(this, issueString, ToastLength.Long).Show(); });
                             global::Android.Util.Log.Error("", ex.StackTrace);
                             Log.Error("", ex.Message + "\n" + ex.StackTrace);
+                            // A failed row ends the save: no "Saved" toast, and the form is kept.
+                            RunOnUiThread(progressDialog.Dismiss);
+                            return;
                         }
                     }
 
-                    progressDialog.Hide();
                     RunOnUiThread(() =>
                     {
+                        progressDialog.Dismiss();
                         Toast.MakeText(this, LanguageHelper.SharedHelper.GetText("Saved"), ToastLength.Short).Show();
                     });
 

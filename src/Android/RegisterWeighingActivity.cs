@@ -91,7 +91,7 @@ namespace NordeRex.Android
 					
 					if(!string.IsNullOrWhiteSpace(issueString))
 					{
-						progressDialog.Hide();
+						progressDialog.Dismiss();
 						Toast.MakeText(this, issueString, ToastLength.Short).Show();
 						return;
 					}
@@ -100,7 +100,7 @@ namespace NordeRex.Android
 						if (Reachability.IsNordeRexReachable()) Core.Shared.DAL.EntityManager.Instance.UploadAllUnsyncedEntities();
 						RunOnUiThread(() => 
 						{
-					progressDialog.Hide();
+					progressDialog.Dismiss();
 					ResetView();
 						});
 						Toast.MakeText(this, LanguageHelper.SharedHelper.GetText("Saved"), ToastLength.Short).Show();

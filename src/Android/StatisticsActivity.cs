@@ -141,8 +141,8 @@ namespace NordeRex.Android
                     finally
                     {
                         // Runs on every path, including the early returns for a bad date range and
-                        // a null result.
-                        progressDialog.Hide();
+                        // a null result; the dialog is dismissed on the UI thread.
+                        RunOnUiThread(progressDialog.Dismiss);
                     }
                 }).Start();
             };

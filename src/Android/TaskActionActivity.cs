@@ -49,6 +49,9 @@ namespace NordeRex.Android
             doneBtn.Text = LanguageHelper.SharedHelper.GetText("Done");
             doneBtn.Click += (object e, EventArgs f) =>
             {
+                // Without a task there is nothing to mark done.
+                if (_farmTask == null)
+                    return;
                 var progressDialog = ProgressDialog.Show(this, "", LanguageHelper.SharedHelper.GetText("Saving"), true);
                 // Saving runs off the UI thread; every view call inside is posted back with
                 // RunOnUiThread.

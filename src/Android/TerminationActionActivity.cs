@@ -88,7 +88,7 @@ namespace NordeRex.Android
                         locationLabel.Text = LocationHelper.GetLocationString(Location, _termination.AnimalCount);
 
                     if (Diagnose != null)
-                        diagnoseLabel.Text = LanguageHelper.SharedHelper.GetText("ToBeTerminated");
+                        diagnoseLabel.Text = Diagnose.Name;
 
                     if (_termination.AnimalTypeID.HasValue)
                     {
@@ -112,12 +112,13 @@ namespace NordeRex.Android
                 {
                     _termination.Well(Reachability.IsNordeRexReachable());
 
-                    progressDialog.Hide();
                     RunOnUiThread(() =>
                                       {
+                                          progressDialog.Dismiss();
                                           Toast.MakeText(this, LanguageHelper.SharedHelper.GetText("Saved"), ToastLength.Short).Show();
                                       });
-                    // Finish is called from the worker thread, after the toast has been posted.
+                    // Finish is called from the worker thread, after the dismiss and the toast have
+                    // been posted.
                     Finish();
                 }).Start();
             };
@@ -129,9 +130,9 @@ namespace NordeRex.Android
                 {
                     _termination.Dead(Reachability.IsNordeRexReachable());
 
-                    progressDialog.Hide();
                     RunOnUiThread(() =>
                     {
+                        progressDialog.Dismiss();
                         Toast.MakeText(this, LanguageHelper.SharedHelper.GetText("Saved"), ToastLength.Short).Show();
                     });
                     Finish();
@@ -144,9 +145,9 @@ namespace NordeRex.Android
                 {
                     _termination.HasBeenTerminated(Reachability.IsNordeRexReachable());
 
-                    progressDialog.Hide();
                     RunOnUiThread(() =>
                     {
+                        progressDialog.Dismiss();
                         Toast.MakeText(this, LanguageHelper.SharedHelper.GetText("Saved"), ToastLength.Short).Show();
                     });
                     Finish();

@@ -175,14 +175,14 @@ namespace NordeRex.Android
                     // the user gets a toast and nothing is saved.
                     if(_treatment.TreatmentOutcomeID == (int)TreatmentOutcome.TreatmentOutcomes.Terminated)
                     {
-                        progressDialog.Hide();
+                        progressDialog.Dismiss();
                         Toast.MakeText(this, LanguageHelper.SharedHelper.GetText("AfterTerminationTreatmentCantBeComplete"), ToastLength.Short).Show();
                     }
                     else
                     {
 						_treatment.Treated(Reachability.IsNordeRexReachable());
 						if (Reachability.IsNordeRexReachable()) Core.Shared.DAL.EntityManager.Instance.UploadAllUnsyncedEntities();
-                        progressDialog.Hide();
+                        progressDialog.Dismiss();
 						Toast.MakeText(this, LanguageHelper.SharedHelper.GetText("Saved"), ToastLength.Short).Show();
                     }
 						});
@@ -200,14 +200,14 @@ namespace NordeRex.Android
                     // animal cured.
                     if(_treatment.TreatmentOutcomeID == (int)TreatmentOutcome.TreatmentOutcomes.Terminated)
                     {
-                        progressDialog.Hide();
+                        progressDialog.Dismiss();
                         Toast.MakeText(this, LanguageHelper.SharedHelper.GetText("AfterTerminationTreatmentCantBeComplete"), ToastLength.Short).Show();
                     }
                     else
                     {
                         _treatment.Well(Reachability.IsNordeRexReachable());
 						if (Reachability.IsNordeRexReachable()) Core.Shared.DAL.EntityManager.Instance.UploadAllUnsyncedEntities();
-                        progressDialog.Hide();
+                        progressDialog.Dismiss();
                         Toast.MakeText(this, LanguageHelper.SharedHelper.GetText("Saved"), ToastLength.Short).Show();
                     }
 						});
@@ -224,7 +224,7 @@ namespace NordeRex.Android
                     // No terminated check here: the treatment ends as dead and a death is saved.
                     _treatment.Dead(Reachability.IsNordeRexReachable());
 						if (Reachability.IsNordeRexReachable()) Core.Shared.DAL.EntityManager.Instance.UploadAllUnsyncedEntities();
-                    progressDialog.Hide();
+                    progressDialog.Dismiss();
 					Toast.MakeText(this, LanguageHelper.SharedHelper.GetText("Saved"), ToastLength.Short).Show();
 						});
                 })).Start();
@@ -242,7 +242,7 @@ namespace NordeRex.Android
                     // "should be culled" from the culled button.
                     _treatment.ToBeTerminated(Reachability.IsNordeRexReachable());
 						if (Reachability.IsNordeRexReachable()) Core.Shared.DAL.EntityManager.Instance.UploadAllUnsyncedEntities();
-                    progressDialog.Hide();
+                    progressDialog.Dismiss();
 						Toast.MakeText(this, LanguageHelper.SharedHelper.GetText("Saved"), ToastLength.Short).Show();
 
 					});
@@ -260,7 +260,7 @@ namespace NordeRex.Android
                     // The treatment ends and its termination is saved as done now.
                     _treatment.IsTerminated(Reachability.IsNordeRexReachable());
 						if (Reachability.IsNordeRexReachable()) Core.Shared.DAL.EntityManager.Instance.UploadAllUnsyncedEntities();
-                    progressDialog.Hide();
+                    progressDialog.Dismiss();
 					Toast.MakeText(this, LanguageHelper.SharedHelper.GetText("Saved"), ToastLength.Short).Show();
 
 

@@ -1,7 +1,12 @@
 using System;
 using System.Linq;
 using System.Threading;
+using Android.Views;
+using Android.Widget;
+using NordeRex.Android;
+using NordeRex.Android.Adapters;
 using NordeRex.AndroidHost;
+using NordeRex.Core.Shared.DAL;
 using NordeRex.Core.Shared.DAL.Model;
 using NordeRex.Core.Shared.Language;
 using Xunit;
@@ -73,6 +78,14 @@ namespace NordeRex.Tests
             Assert.Contains("\"Shed: Hall A - Line: 1 - Cage: 11 - Count: 3 \"", screen);
             Assert.Contains("itemDiagnoseTextView TextView \"Plasmacytosis\"", screen);
             Assert.Contains("itemDateTextView TextView \"" + NordeRex.Android.Helpers.UIHelper.DateAndTimeToString(on), screen);
+
+            // A scrolled list binds the row of the ongoing treatment to a death with no diagnose.
+            EntityManager.Instance.Db.Insert(new Death { DeathGUID = Guid.NewGuid().ToString(), AnimalCount = 1, DueOn = on.AddDays(-1), CreatedOn = on });
+            screen = _app.Run("back", "item MainMenuList 8");
+            var adapter = (LogListSectionListAdapter)((ListView)((ViewGroup)AppFixture.Device.Top.ContentView).GetChildAt(0)).Adapter;
+            var rows = Enumerable.Range(0, adapter.Count).Where(i => adapter.GetLogViewModel(i) != null).ToList();
+            var row = AppFixture.Device.Invoke(() => adapter.GetView(rows.Last(), adapter.GetView(rows[0], null, null), null));
+            Assert.Equal("", row.FindViewById<TextView>(Resource.Id.itemDiagnoseTextView).Text);
         }
 
         [Fact]
@@ -100,6 +113,11 @@ namespace NordeRex.Tests
             _app.Run("tap Task_DoneBtn", "wait");
             Assert.NotNull(_app.Service.Data.Tasks.Single(t => t.Title == "Feed calves").Completed);
             Assert.DoesNotContain("Feed calves", _app.Run("show"));
+
+            // A task deleted by a sync while the list shows it is not found: Done does nothing.
+            EntityManager.Instance.Db.Execute("UPDATE FarmTask SET Deleted = 1");
+            Assert.DoesNotContain("toast:", _app.Run("item taskList 1", "tap Task_DoneBtn", "wait"));
+            Assert.Null(AppFixture.Device.TopDialog);
         }
 
         [Fact]

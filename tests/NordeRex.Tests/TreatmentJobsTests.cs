@@ -77,7 +77,13 @@ namespace NordeRex.Tests
         public void TheDiagnoseButtonShowsItsDetails()
         {
             _app.LogIn();
-            var screen = _app.Run("item MainMenuList 0", "tap diagnosePicker", "tap screen[1].showDiagnoseDetailsBtn", "show");
+            _app.Run("item MainMenuList 0", "tap diagnosePicker");
+            var list = (global::Android.App.ListActivity)AppFixture.Device.Top;
+            // A scrolled list binds a row it made for one item to another.
+            AppFixture.Device.Invoke(() => list.ListAdapter.GetView(1, list.ListAdapter.GetView(0, null, list.ListView), list.ListView)
+                .FindViewById<global::Android.Widget.ImageView>(NordeRex.Android.Resource.Id.showDiagnoseDetailsBtn).PerformClick());
+            var screen = _app.Run("show");
+            Assert.Single(screen.Split('\n'), l => l == "start: DiagnoseActivity");
             Assert.Contains("== DiagnoseActivity", screen);
             Assert.Contains("title TextView \"Wound\"", screen);
             Assert.Contains("content TextView \"Open wound or bite.\nWound spray every other day\"", screen);
@@ -182,7 +188,8 @@ namespace NordeRex.Tests
         public void EachTerminationButtonSavesItsOutcome(string button, int outcome)
         {
             _app.LogIn();
-            _app.Run("item MainMenuList 1", "item listView1 1", "item screen.0 1", "tap buttonShouldBeTerminated", "back", "item screen.0 1");
+            var screen = _app.Run("item MainMenuList 1", "item listView1 1", "item screen.0 1", "tap buttonShouldBeTerminated", "back", "item screen.0 1", "show");
+            Assert.Contains("diagnoseLabel TextView \"Wound\"", screen);
             var output = _app.Run("tap " + button);
             Assert.Contains(Saved, output);
             Assert.Contains("finish: TerminationActionActivity", output);

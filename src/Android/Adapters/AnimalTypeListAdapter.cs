@@ -54,10 +54,8 @@ namespace NordeRex.Android.Adapters
 
 			view.FindViewById<TextView> (Resource.Id.smallTextWithImageView).Text = item.DisplayName;
 			Bitmap bm = AnimalTypeHelper.GetIcon (item);
-			// When there is no icon the recycled row keeps the previous item's image.
-			if (bm != null) {
-				view.FindViewById<ImageView> (Resource.Id.smallTextWithImageImageView).SetImageBitmap (bm);
-			}
+			// With no icon the image is cleared, so a recycled row does not keep the previous item's.
+			view.FindViewById<ImageView> (Resource.Id.smallTextWithImageImageView).SetImageBitmap (bm);
 			return view;
 		}
 	}
@@ -93,13 +91,15 @@ namespace NordeRex.Android.Adapters
 			KeyValuePair<int, string> item = _items [position];
 
 			View view = convertView;
-			if (view == null)
+			// The button gets its one handler when the row is made; each bind only tags it with the
+			// row's diagnose, so a recycled row opens the details of the item it shows now.
+			if (view == null) {
 				view = _context.LayoutInflater.Inflate (Resource.Layout.listTextWithButtonAndImageItem, null);
+				view.FindViewById<ImageView> (Resource.Id.showDiagnoseDetailsBtn).Click += (e, f) => ShowDetails((int)((View)e).Tag);
+			}
 
 			view.FindViewById<TextView> (Resource.Id.diagnoseListNameEntry).Text = item.Value;
-			// A new handler is added every time a recycled row is bound, so one tap can open
-			// several detail screens, including ones for earlier items.
-			view.FindViewById<ImageView> (Resource.Id.showDiagnoseDetailsBtn).Click += (e, f) => ShowDetails(item.Key);
+			view.FindViewById<ImageView> (Resource.Id.showDiagnoseDetailsBtn).Tag = item.Key;
 
 			return view;
 		}
@@ -336,6 +336,8 @@ namespace NordeRex.Android.Adapters
 						string diagnoseStepText = string.IsNullOrEmpty(logViewModel.StepsText) ?
 								diagnose.Name : string.Format("{0} ({1})", diagnose.Name, logViewModel.StepsText);
 						convertView.FindViewById<TextView>(Resource.Id.itemDiagnoseTextView).Text = diagnoseStepText;
+					} else {
+						convertView.FindViewById<TextView>(Resource.Id.itemDiagnoseTextView).Text = "";
 					}
 
 					// Gender:
@@ -343,6 +345,8 @@ namespace NordeRex.Android.Adapters
 						convertView.FindViewById<ImageView> (Resource.Id.itemGenderImageView).SetImageResource(
 								GenderHelper.GetAnimalGenderImageResourceId(logViewModel.GenderId)
 						);
+					else
+						convertView.FindViewById<ImageView> (Resource.Id.itemGenderImageView).SetImageDrawable(null);
 				}
 			}
 			return convertView;
@@ -554,6 +558,8 @@ namespace NordeRex.Android.Adapters
 						// other implementer makes this cast throw.
 						string diagnoseStepText = string.Format("{0} ({1})", diagnose.Name, ((Treatment)treatment).StepStatusString(true));
 						convertView.FindViewById<TextView>(Resource.Id.itemDiagnoseTextView).Text = diagnoseStepText;
+					} else {
+						convertView.FindViewById<TextView>(Resource.Id.itemDiagnoseTextView).Text = "";
 					}
 				} else {
 					convertView.FindViewById<TextView>(Resource.Id.itemDiagnoseTextView).Text =
