@@ -375,9 +375,9 @@ namespace NordeRex.Core.Shared.DAL
         /// </summary>
         public bool ShouldDownloadFreshData()
         {
-            var archetype = Settings.GetSettings();
+            var settings = Settings.GetSettings();
 
-            return (DateTime.Now - archetype.LatestSync).TotalMinutes > 5d;
+            return (DateTime.Now - settings.LatestSync).TotalMinutes > 5d;
         }
 
         /// <summary>
@@ -401,20 +401,20 @@ namespace NordeRex.Core.Shared.DAL
                 return false;
             }
 
-            DateTime? archetype;
+            DateTime? latestSync;
 
             // A null timestamp asks the service for the full data set; the last sync time asks
             // only for changes since then.
             if (onlyDelta)
             {
-                archetype = settings.LatestSync;
+                latestSync = settings.LatestSync;
             }
             else
             {
-                archetype = null;
+                latestSync = null;
             }
 
-            LoginWrapper loginWrapper = RestUser.Login(settings.CHRNumber, settings.Locale, archetype);
+            LoginWrapper loginWrapper = RestUser.Login(settings.CHRNumber, settings.Locale, latestSync);
 
             if (loginWrapper == null)
             {
@@ -426,7 +426,7 @@ namespace NordeRex.Core.Shared.DAL
                 // The farm is matched on CHR number as invariant-culture text, because settings
                 // stores it as a string. SingleOrDefault throws if two farms match, which falls
                 // into the catch below.
-                Farm farm = loginWrapper.FarmList.SingleOrDefault(farm2 => farm2.CHRNumber.ToString(System.Globalization.CultureInfo.InvariantCulture) == settings.CHRNumber);
+                Farm farm = loginWrapper.FarmList.SingleOrDefault(x => x.CHRNumber.ToString(System.Globalization.CultureInfo.InvariantCulture) == settings.CHRNumber);
 
                 if ((farm != null))
                 {

@@ -32,8 +32,8 @@ namespace NordeRex.Core.Shared.Language
 
         public void SetLanguage()
         {
-            var set = Settings.GetSettings();
-            string locale = set.Locale;
+            var settings = Settings.GetSettings();
+            string locale = settings.Locale;
 
             // Only the exact value "da" selects Danish. Any other value, including null or "DA",
             // falls through to English.
@@ -60,15 +60,15 @@ namespace NordeRex.Core.Shared.Language
         /// </summary>
         public static void SaveLocaleSettings(string locale)
         {
-            var set = Settings.GetSettings();
+            var settings = Settings.GetSettings();
             if (locale == "da")
             {
-                set.Locale = "da";
+                settings.Locale = "da";
             }else
             {
-                set.Locale = "en";
+                settings.Locale = "en";
             }
-            set.Save();
+            settings.Save();
         }
 
     }

@@ -32,8 +32,8 @@ namespace NordeRex.Core.Shared.DAL.Model
         /// </summary>
         public static List<AnimalType> GetAnimalTypes()
         {
-            var app = "SELECT * FROM AnimalType WHERE Selected = 1";
-            return EntityManager.Instance.Db.Query<AnimalType>(app);
+            var query = "SELECT * FROM AnimalType WHERE Selected = 1";
+            return EntityManager.Instance.Db.Query<AnimalType>(query);
         }
     }
 }

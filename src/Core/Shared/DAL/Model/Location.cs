@@ -56,7 +56,7 @@ namespace NordeRex.Core.Shared.DAL.Model
 
                 #region Cage Range
 
-                int tmpInt;
+                int cageNumber;
 
                 // check if only hall was searched for
                 if (string.IsNullOrEmpty(rowValue))
@@ -116,8 +116,8 @@ namespace NordeRex.Core.Shared.DAL.Model
                 // of 10 to 20; an unresolved range always gives invalid.
                 if (cageValue == allString)
                     location.AllCages = true;
-                else if (int.TryParse(cageValue, out tmpInt) && location.CageRange != null && tmpInt >= location.CageRange.NumberFrom && tmpInt <= location.CageRange.NumberTo)
-                    location.CageNumber = tmpInt;
+                else if (int.TryParse(cageValue, out cageNumber) && location.CageRange != null && cageNumber >= location.CageRange.NumberFrom && cageNumber <= location.CageRange.NumberTo)
+                    location.CageNumber = cageNumber;
                 else
                     location.IsValid = false;
                 #endregion
@@ -187,12 +187,12 @@ namespace NordeRex.Core.Shared.DAL.Model
         public static Location GetLocationByCode128BarcodeString(string text)
         {
             var valueStrings = text.Split(new[] { "-" }, StringSplitOptions.None);
-            int hallId, cageNumber;
+            int hallNumber, cageNumber;
 
-            int.TryParse(valueStrings[0], out hallId);
+            int.TryParse(valueStrings[0], out hallNumber);
             int.TryParse(valueStrings[1], out cageNumber);
 
-            return Location.GetLocationByNumbers(hallId.ToString(), null, cageNumber);
+            return Location.GetLocationByNumbers(hallNumber.ToString(), null, cageNumber);
         }
 
         public static bool IsCode128BarcodeStringValid(string text)
@@ -200,11 +200,11 @@ namespace NordeRex.Core.Shared.DAL.Model
             try
             {
                 var valueStrings = text.Split(new[] { "-" }, StringSplitOptions.None);
-                int hallId, cageNumber;
+                int hallNumber, cageNumber;
 
                 // Both parts must be positive integers; a missing second part throws and is caught
                 // as invalid.
-                return int.TryParse(valueStrings[0], out hallId) && hallId > 0 && int.TryParse(valueStrings[1], out cageNumber) && cageNumber > 0;
+                return int.TryParse(valueStrings[0], out hallNumber) && hallNumber > 0 && int.TryParse(valueStrings[1], out cageNumber) && cageNumber > 0;
             }
             catch (Exception)
             {

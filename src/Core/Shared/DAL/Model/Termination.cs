@@ -77,11 +77,11 @@ namespace NordeRex.Core.Shared.DAL.Model
             };
         }
 
-        public static Termination GetTermination(int terminationtId, string terminationGuid)
+        public static Termination GetTermination(int terminationId, string terminationGuid)
         {
             // An ID of 0 belongs to every termination not yet synced, so only a server ID above 0 is
             // matched; the Deleted filter applies to both matches.
-            return (from t in EntityManager.Instance.Db.Query<Termination>("SELECT * FROM Termination WHERE ((TerminationID > 0 AND TerminationID = ?) OR TerminationGUID = ?) AND Deleted = 0", terminationtId, terminationGuid) select t).FirstOrDefault();
+            return (from t in EntityManager.Instance.Db.Query<Termination>("SELECT * FROM Termination WHERE ((TerminationID > 0 AND TerminationID = ?) OR TerminationGUID = ?) AND Deleted = 0", terminationId, terminationGuid) select t).FirstOrDefault();
         }
 
         public static List<Termination> GetTerminations(int hallId = 0)
@@ -94,7 +94,7 @@ namespace NordeRex.Core.Shared.DAL.Model
                                         WHERE t.TerminatedOn IS NULL AND t.Deleted = 0 AND ({hallId} = 0 OR {hallId} = h.HallID)
                                         ORDER BY h.Name*1, h.Name, cr.RowName*1, cr.RowName, t.CageNumber";
 
-            return (from h in EntityManager.Instance.Db.Query<Termination>(query) select h).ToList();
+            return (from t in EntityManager.Instance.Db.Query<Termination>(query) select t).ToList();
         }
 
         public static List<Termination> GetLog(int hallId = 0)

@@ -481,21 +481,21 @@ namespace NordeRex.Core.Shared.DAL.Model
             List<Treatment> treatments = Treatment.GetTreatments(hallId);
             List<Termination> terminations = Termination.GetTerminations(hallId);
 
-            List<ITreatment> foo = new List<ITreatment>();
+            List<ITreatment> result = new List<ITreatment>();
             // The outcome check repeats the SQL filter, since GetTreatments already returns only
             // open treatments.
             foreach (var treatment in treatments.Where(t => t.DueOn.Date < DateTime.Now.Date && !t.TreatmentOutcomeID.HasValue))
             {
                 treatment.Type = TreatmentType.Treatment;
-                foo.Add(treatment);
+                result.Add(treatment);
             }
             foreach (var termination in terminations.Where(t => t.DueOn.Date < DateTime.Now.Date && t.RejectedByUserID == null && t.TerminatedByUserID == null))
             {
                 termination.Type = TreatmentType.Termination;
-                foo.Add(termination);
+                result.Add(termination);
             }
 
-            return foo;
+            return result;
         }
 
         public static List<ITreatment> GetTreatmentListToday(int hallId = 0)
@@ -503,19 +503,19 @@ namespace NordeRex.Core.Shared.DAL.Model
             List<Treatment> treatments = Treatment.GetTreatments(hallId);
             List<Termination> terminations = Termination.GetTerminations(hallId);
 
-            List<ITreatment> foo = new List<ITreatment>();
+            List<ITreatment> result = new List<ITreatment>();
             foreach (var treatment in treatments.Where(t => t.DueOn.Date == DateTime.Now.Date && !t.TreatmentOutcomeID.HasValue))
             {
                 treatment.Type = TreatmentType.Treatment;
-                foo.Add(treatment);
+                result.Add(treatment);
             }
             foreach (var termination in terminations.Where(t => t.DueOn.Date == DateTime.Now.Date && t.RejectedByUserID == null && t.TerminatedByUserID == null))
             {
                 termination.Type = TreatmentType.Termination;
-                foo.Add(termination);
+                result.Add(termination);
             }
 
-            return foo;
+            return result;
         }
 
         public static List<ITreatment> GetTreatmentListTomorrow(int hallId = 0)
@@ -523,19 +523,19 @@ namespace NordeRex.Core.Shared.DAL.Model
             List<Treatment> treatments = Treatment.GetTreatments(hallId);
             List<Termination> terminations = Termination.GetTerminations(hallId);
 
-            List<ITreatment> foo = new List<ITreatment>();
+            List<ITreatment> result = new List<ITreatment>();
             foreach (var treatment in treatments.Where(t => t.DueOn.Date == DateTime.Now.Date.AddDays(1) && !t.TreatmentOutcomeID.HasValue))
             {
                 treatment.Type = TreatmentType.Treatment;
-                foo.Add(treatment);
+                result.Add(treatment);
             }
             foreach (var termination in terminations.Where(t => t.DueOn.Date == DateTime.Now.Date.AddDays(1) && t.RejectedByUserID == null && t.TerminatedByUserID == null))
             {
                 termination.Type = TreatmentType.Termination;
-                foo.Add(termination);
+                result.Add(termination);
             }
 
-            return foo;
+            return result;
         }
         #endregion
 

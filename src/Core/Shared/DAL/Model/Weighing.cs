@@ -133,9 +133,9 @@ namespace NordeRex.Core.Shared.DAL.Model
 
 		public static void UploadAllUnsynced()
 		{
-			foreach(var weight in GetAllUnsynced())
+			foreach(var weighing in GetAllUnsynced())
 			{
-				var onlineVersion = RestWeighing.Submit(weight);
+				var onlineVersion = RestWeighing.Submit(weighing);
 				if (onlineVersion != null)
 				{
 					onlineVersion.NeedsSync = false;
