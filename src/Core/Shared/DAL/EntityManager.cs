@@ -377,7 +377,7 @@ namespace NordeRex.Core.Shared.DAL
         {
             var settings = Settings.GetSettings();
 
-            return (DateTime.Now - settings.LatestSync).TotalMinutes > 5d;
+            return (DateTime.Now - settings.LatestSync).TotalMinutes > Constants.MinutesBeforeDataRefresh;
         }
 
         /// <summary>

@@ -140,7 +140,7 @@ namespace NordeRex.Core.Shared.DAL.Model
 
             TimeSpan timeSinceLastSync = DateTime.Now - settings.LatestSync;
 
-            if (timeSinceLastSync.TotalMinutes > 5)
+            if (timeSinceLastSync.TotalMinutes > Constants.MinutesBeforeDataRefresh)
                 return true;
 
             return false;

@@ -126,7 +126,7 @@ namespace NordeRex.Core.Shared.DAL.Model
                 if (t != null)
                 {
                     // The outcome is set before the call so the treatment is saved with it.
-                    t.TreatmentOutcomeID = 2; //2 = Well
+                    t.TreatmentOutcomeID = (int)TreatmentOutcome.TreatmentOutcomes.Well;
                     t.Well(saveOnline);
                 }
             }
@@ -146,7 +146,7 @@ namespace NordeRex.Core.Shared.DAL.Model
                 var t = Treatment.GetTreatment(TreatmentID.GetValueOrDefault(0), TreatmentGUID);
                 if (t != null)
                 {
-                    t.TreatmentOutcomeID = 3; //3 = Dead
+                    t.TreatmentOutcomeID = (int)TreatmentOutcome.TreatmentOutcomes.Death;
                     t.Save(saveOnline);
                 }
             }

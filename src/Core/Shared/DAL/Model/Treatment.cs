@@ -230,7 +230,7 @@ namespace NordeRex.Core.Shared.DAL.Model
             // steps.
             if (nextSteps.Select(s => s.StepNumber).FirstOrDefault() == NumberOfSteps())
             {
-                TreatmentOutcomeID = 1; //Treated
+                TreatmentOutcomeID = (int)TreatmentOutcome.TreatmentOutcomes.Treated;
                 TreatmentEndedOn = lastCompletedDate ?? DateTime.Now;
                 TreatmentEndedByUserID = settings.UserID;
                 Save(saveOnline);
@@ -245,7 +245,7 @@ namespace NordeRex.Core.Shared.DAL.Model
         {
             Settings settings = Settings.GetSettings();
             TreatmentStep step = NextTreatmentSteps().FirstOrDefault();
-            TreatmentOutcomeID = 2;
+            TreatmentOutcomeID = (int)TreatmentOutcome.TreatmentOutcomes.Well;
             TreatmentEndedOn = step != null ? step.CompletedOn ?? DateTime.Now : DateTime.Now;
             TreatmentEndedByUserID = settings.UserID;
             Save(saveOnline);
@@ -258,7 +258,7 @@ namespace NordeRex.Core.Shared.DAL.Model
         {
             Settings settings = Settings.GetSettings();
             TreatmentStep step = NextTreatmentSteps().FirstOrDefault();
-            TreatmentOutcomeID = 3;
+            TreatmentOutcomeID = (int)TreatmentOutcome.TreatmentOutcomes.Death;
             TreatmentEndedOn = step != null ? step.CompletedOn ?? DateTime.Now : DateTime.Now;
             TreatmentEndedByUserID = settings.UserID;
             Save(saveOnline);
@@ -273,7 +273,7 @@ namespace NordeRex.Core.Shared.DAL.Model
         {
             Settings settings = Settings.GetSettings();
             TreatmentStep step = NextTreatmentSteps().FirstOrDefault();
-            TreatmentOutcomeID = 4;
+            TreatmentOutcomeID = (int)TreatmentOutcome.TreatmentOutcomes.Terminated;
             TreatmentEndedOn = step != null ? step.CompletedOn ?? DateTime.Now : DateTime.Now;
             TreatmentEndedByUserID = settings.UserID;
             Save(saveOnline);
@@ -287,7 +287,7 @@ namespace NordeRex.Core.Shared.DAL.Model
         {
             Settings settings = Settings.GetSettings();
             TreatmentStep step = NextTreatmentSteps().FirstOrDefault();
-            TreatmentOutcomeID = 4;
+            TreatmentOutcomeID = (int)TreatmentOutcome.TreatmentOutcomes.Terminated;
             TreatmentEndedOn = step != null ? step.CompletedOn ?? DateTime.Now : DateTime.Now;
             TreatmentEndedByUserID = settings.UserID;
             Save(saveOnline);
@@ -410,7 +410,7 @@ namespace NordeRex.Core.Shared.DAL.Model
             //auto heal
             if (!treatment.TreatmentSteps.Any(s => s.CompletedOn == null))
             {
-                treatment.TreatmentOutcomeID = 1;
+                treatment.TreatmentOutcomeID = (int)TreatmentOutcome.TreatmentOutcomes.Treated;
                 treatment.TreatmentEndedOn = treatment.TreatmentSteps.Select(s => s.CompletedOn).Max() ?? DateTime.Now;
                 treatment.TreatmentEndedByUserID = settings.UserID;
                 treatment.Save(saveOnline);
@@ -624,7 +624,7 @@ namespace NordeRex.Core.Shared.DAL.Model
         /// </summary>
         public static bool ShouldDownloadFreshData()
         {
-            return ((DateTime.Now - Settings.GetSettings().LatestSync).TotalMinutes > 5);
+            return ((DateTime.Now - Settings.GetSettings().LatestSync).TotalMinutes > Constants.MinutesBeforeDataRefresh);
         }
         #endregion
 

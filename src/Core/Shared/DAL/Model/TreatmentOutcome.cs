@@ -10,7 +10,7 @@ namespace NordeRex.Core.Shared.DAL.Model
         public string Alias { get; set; }
 
         /// <summary>
-        /// These numbers match the TreatmentOutcomeID literals set in Treatment.
+        /// The TreatmentOutcomeID values that Treatment and Termination set.
         /// </summary>
         public enum TreatmentOutcomes
         {

@@ -150,7 +150,7 @@ namespace NordeRex.Core.Shared.DAL.Model
 		/// </summary>
 		public static bool ShouldDownloadFreshData()
 		{
-			return (DateTime.Now - Settings.GetSettings().LatestSync).TotalMinutes > 5;
+			return (DateTime.Now - Settings.GetSettings().LatestSync).TotalMinutes > Constants.MinutesBeforeDataRefresh;
 
 		}
 	}
