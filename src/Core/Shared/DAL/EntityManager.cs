@@ -76,8 +76,7 @@ namespace NordeRex.Core.Shared.DAL
         {
             get
             {
-                var documents = NordeRexPath.Library;
-                return Path.Combine(documents, "database.db3");
+                return Path.Combine(NordeRexPath.Library, "database.db3");
             }
         }
 

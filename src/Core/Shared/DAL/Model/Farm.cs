@@ -75,8 +75,7 @@ namespace NordeRex.Core.Shared.DAL.Model
         public static List<Farm> GetFarms()
         {
             // Live farms sorted by name.
-            var result = EntityManager.Instance.Db.Query<Farm>("SELECT * FROM Farm WHERE Deleted = 0 ORDER BY Name");
-            return result;
+            return EntityManager.Instance.Db.Query<Farm>("SELECT * FROM Farm WHERE Deleted = 0 ORDER BY Name");
         }
 
         /// <summary>

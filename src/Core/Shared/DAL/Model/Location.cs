@@ -220,7 +220,7 @@ namespace NordeRex.Core.Shared.DAL.Model
         /// </summary>
         public static Location GetLocationByQRBarcodeString(string jsonString)
         {
-            var jsonResult = (JObject)JObject.Parse(jsonString);
+            var jsonResult = JObject.Parse(jsonString);
             var cageNumber = jsonResult.Value<int>("cage");
             var rowName = Settings.GetSettings().UsesRows ? jsonResult.Value<string>("row") : null;
 
@@ -233,7 +233,7 @@ namespace NordeRex.Core.Shared.DAL.Model
             {
                 var usesRows = Settings.GetSettings().UsesRows;
 
-                var jsonResult = (JObject)JObject.Parse(jsonString);
+                var jsonResult = JObject.Parse(jsonString);
 
                 // The row is required only when the farm uses rows; parse errors or wrong value
                 // types give false.
