@@ -172,13 +172,13 @@ namespace NordeRex.Android
 				{
 				// Result from the diagnose chooser; DiagnoseListActivity returns the id under
 				// "diagnoseId", and -1 means none was sent.
-				case 7436:
+				case FLDiagnosePicker.RequestCode:
 					var diagnoseId = data.GetIntExtra("diagnoseId", -1);
 					if (diagnoseId < 0) break;
 					var diagnose = Diagnose.GetDiagnose(diagnoseId);
 					_diagnosePicker.SelectedDiagnose = diagnose;
 					break;
-				case 7437:
+				case FLAnimalTypePicker.RequestCode:
 					// Result from the animal type chooser; a negative id leaves the current
 					// selection unchanged.
 					var animalTypeId = data.GetIntExtra("animalTypeId", -1);

@@ -178,7 +178,7 @@ namespace NordeRex.Android
             {
                 switch (requestCode)
                 {
-                    case 7436:
+                    case FLDiagnosePicker.RequestCode:
                         {
                             int diagnoseId = data.GetIntExtra("diagnoseId", -1);
                             if(diagnoseId < 0)
@@ -188,7 +188,7 @@ namespace NordeRex.Android
                             _diagnosePicker.SelectedDiagnose = diag;
                             break;
                         }
-                    case 7437:
+                    case FLAnimalTypePicker.RequestCode:
                         {   
                             int animalTypeId = data.GetIntExtra("animalTypeId", -1);
                             if(animalTypeId >= 0)

@@ -140,7 +140,7 @@ namespace NordeRex.Android
 				{
 				// Result of the animal type chooser: -1 means no type was returned, and then the
 				// current selection stays.
-				case 7437:
+				case FLAnimalTypePicker.RequestCode:
 					int resourceId = data.GetIntExtra("animalTypeId", -1);
 					if(resourceId >= 0)
 					{
