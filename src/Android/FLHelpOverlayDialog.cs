@@ -27,8 +27,8 @@ namespace NordeRex.Android
 		{
 			base.OnCreate (savedInstanceState);
 
-			// Value 1 is the Window no-title feature; it must be requested before SetContentView.
-			RequestWindowFeature(1);
+			// The no-title feature must be requested before SetContentView.
+			RequestWindowFeature((int)WindowFeatures.NoTitle);
 		
 			Window.SetBackgroundDrawable(new ColorDrawable(Color.Transparent));
 

@@ -46,8 +46,7 @@ namespace NordeRex.Android
 
 			//Create PullToRefresh-view
 			ViewWrapper refreshView = new ViewWrapper(this);
-			// -1 is MATCH_PARENT in both directions, so the wrapper fills the screen.
-			refreshView.LayoutParameters = new global::Android.Views.ViewGroup.LayoutParams(-1, -1);
+			refreshView.LayoutParameters = new global::Android.Views.ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
 			refreshView.SetBackgroundColor(global::Android.Graphics.Color.White);
 
 			//Setup listview and adapter

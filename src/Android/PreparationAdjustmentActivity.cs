@@ -22,7 +22,7 @@ namespace NordeRex.Android
 			this._preparationModel = new PreparationModel();
 
 			// A missing or unknown mode (-1) falls through to Stock.
-			if (Intent.GetIntExtra("Mode", -1) == 0) 
+			if (Intent.GetIntExtra("Mode", -1) == (int)PreparationModel.AdjustMode.Waste) 
 			{
 				_preparationModel.Mode = PreparationModel.AdjustMode.Waste;
 				SetActionBarTitle(Core.Shared.Language.LanguageHelper.SharedHelper.GetText("RegisterPreparationWaste"), false);

@@ -154,7 +154,6 @@ namespace Android.App
         public View ContentView { get; private set; }
         public bool IsShowing { get; private set; }
         public bool CanceledOnTouchOutside { get; private set; }
-        public List<int> WindowFeatures { get; } = new List<int>();
 
         protected virtual void OnCreate(Bundle savedInstanceState) { }
 
@@ -176,7 +175,7 @@ namespace Android.App
         /// <summary>Takes the dialog off the screen, as Dismiss does.</summary>
         public void Hide() => Dismiss();
 
-        public bool RequestWindowFeature(int featureId) { WindowFeatures.Add(featureId); return true; }
+        public bool RequestWindowFeature(int featureId) => true;
 
         public void SetContentView(int layoutResID) { ContentView = new LayoutInflater(Context).Inflate(layoutResID, null); }
 

@@ -18,6 +18,11 @@ namespace Android.Views
         Gone = 8
     }
 
+    public enum WindowFeatures
+    {
+        NoTitle = 1
+    }
+
     [Flags]
     public enum GravityFlags
     {

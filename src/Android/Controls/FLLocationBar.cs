@@ -66,7 +66,7 @@ namespace NordeRex.Android.Controls
 
 			// The hall, row and cage fields share these params with weight 1, so they split the
 			// leftover width evenly.
-			LayoutParams commonLayoutParams = new LayoutParams (-1, -2);
+			LayoutParams commonLayoutParams = new LayoutParams (ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
 			commonLayoutParams.Weight = 1;
 			commonLayoutParams.SetMargins (5, 5, 5, 5);
 
@@ -153,7 +153,7 @@ namespace NordeRex.Android.Controls
 			_cageText.AfterTextChanged += LocationOnAfterTextChanged;
 
 			Orientation = Orientation.Horizontal;
-			LayoutParameters = new ViewGroup.LayoutParams (-1, -2);
+			LayoutParameters = new ViewGroup.LayoutParams (ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
 			SetGravity (GravityFlags.CenterVertical);
 			AddView (_aBtn);
 			AddView (_hallText);
