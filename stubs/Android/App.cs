@@ -172,9 +172,6 @@ namespace Android.App
             Host.DialogClosed?.Invoke(this);
         }
 
-        /// <summary>Takes the dialog off the screen, as Dismiss does.</summary>
-        public void Hide() => Dismiss();
-
         public bool RequestWindowFeature(int featureId) => true;
 
         public void SetContentView(int layoutResID) { ContentView = new LayoutInflater(Context).Inflate(layoutResID, null); }

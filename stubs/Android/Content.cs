@@ -59,11 +59,10 @@ namespace Android.Content
         public Intent(string action, Android.Net.Uri data) { Action = action; Data = data; }
 
         /// <summary>An explicit intent for the activity type; the context is the one that sends it.</summary>
-        public Intent(Context context, Type type) { Context = context; Component = type; }
+        public Intent(Context context, Type type) { Component = type; }
 
         public string Action { get; set; }
         public Android.Net.Uri Data { get; set; }
-        public Context Context { get; }
         /// <summary>The activity class this intent starts, or null for an action intent.</summary>
         public Type Component { get; set; }
         public Android.OS.Bundle Extras { get; } = new Android.OS.Bundle();
@@ -167,10 +166,6 @@ namespace Android.OS
         {
             lock (_values) return _values.TryGetValue(key, out var v) && v is T t ? t : defaultValue;
         }
-
-        public bool ContainsKey(string key) { lock (_values) return _values.ContainsKey(key); }
-
-        public ICollection<string> KeySet() { lock (_values) return new List<string>(_values.Keys); }
 
         public override string ToString()
         {

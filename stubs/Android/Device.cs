@@ -60,8 +60,6 @@ namespace NordeRex.AndroidHost
             Host.UiThread.Start();
         }
 
-        public Type Resource => _resource;
-
         /// <summary>The activity on top of the stack, or null.</summary>
         public Activity Top { get { lock (_stack) return _stack.LastOrDefault(); } }
 
