@@ -42,7 +42,7 @@ namespace NordeRex.Android
 			_genderSelector = FindViewById<FLGenderSelector> (Resource.Id.genderSelector);
 			_locationBar = FindViewById<FLLocationBar> (Resource.Id.locationView);
 
-			var login = FindViewById<Button> (Resource.Id.loginButton);
+			var treatmentStartedButton = FindViewById<Button> (Resource.Id.loginButton);
 			var nextTreatment = FindViewById<Button> (Resource.Id.nextTreatmentButton);
 
 			var dateLabel = FindViewById<TextView> (Resource.Id.dateLabel);
@@ -57,13 +57,13 @@ namespace NordeRex.Android
 			genderLabel.Text = LanguageHelper.SharedHelper.GetText ("Gender");
 			locationLabel.Text = LanguageHelper.SharedHelper.GetText ("Location");
 
-			login.Text = LanguageHelper.SharedHelper.GetText ("TreatmentStarted");
+			treatmentStartedButton.Text = LanguageHelper.SharedHelper.GetText ("TreatmentStarted");
 			nextTreatment.Text = LanguageHelper.SharedHelper.GetText ("ToBeTreated");
 
 			// Only diagnoses that can be treated are offered; Register still checks IsTreatable,
 			// since a diagnose can also arrive through OnActivityResult.
 			_diagnosePicker.ShowOnlyTreatable = true;
-			login.Click += (sender, args) => {
+			treatmentStartedButton.Click += (sender, args) => {
 				Register (isTreatmentStarted: true);
 			};
 			nextTreatment.Click += (sender, args) => {

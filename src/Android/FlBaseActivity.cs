@@ -164,8 +164,8 @@ namespace NordeRex.Android
             if(_receiver != null)
             {
 				// Listen to change in network status
-                var intent = new IntentFilter("android.net.conn.CONNECTIVITY_CHANGE");
-                RegisterReceiver(_receiver, intent);
+                var networkChangeFilter = new IntentFilter("android.net.conn.CONNECTIVITY_CHANGE");
+                RegisterReceiver(_receiver, networkChangeFilter);
             }
 
 			//Set default language, https://developer.xamarin.com/recipes/android/os_device_resources/os_usage/set_app_language/

@@ -36,7 +36,7 @@ namespace NordeRex.Android
             var loginAppVersion = FindViewById<TextView>(Resource.Id.login_app_version);
             var loginButton = FindViewById<Button>(Resource.Id.login_button);
             var loginInfoText = FindViewById<TextView>(Resource.Id.login_info_text);
-            var loginBuildCongfiguration = FindViewById<ImageView>(Resource.Id.login_build_configuration);
+            var loginBuildConfiguration = FindViewById<ImageView>(Resource.Id.login_build_configuration);
 
             loginInfoText.Text = LanguageHelper.SharedHelper.GetText("LoginInfoText");
             loginCHR.Hint = LanguageHelper.SharedHelper.GetText("LoginChrNumber");

@@ -62,7 +62,7 @@ namespace NordeRex.Android
             _items[_items.Count - 1].OnItemClick += LogListClick;
             
             _items.Add(new MainMenuAdapterItem { Text = LanguageHelper.SharedHelper.GetText("PreparationUsage"), ImageResourceId = Resource.Drawable.MivetiaIconKatalog });
-            _items[_items.Count - 1].OnItemClick += DrugsListkClick;
+            _items[_items.Count - 1].OnItemClick += DrugsListClick;
 
             _items.Add(new MainMenuAdapterItem { Text = LanguageHelper.SharedHelper.GetText("Logout"), ImageResourceId = Resource.Drawable.MivetiaIconLoggut });
             _items[_items.Count - 1].OnItemClick += LogoutClick;
@@ -121,7 +121,7 @@ namespace NordeRex.Android
             StartActivity(typeof(HallSelectListActivity));
         }
 
-        protected void DrugsListkClick(object sender, System.EventArgs e)
+        protected void DrugsListClick(object sender, System.EventArgs e)
         {
             StartActivity(typeof (PreparationListActivity));
         }

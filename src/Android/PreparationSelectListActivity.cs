@@ -108,15 +108,15 @@ namespace NordeRex.Android
                             // Missing extras fall back to -1 and -9999; those values make the
                             // checks below skip the update.
                             var mode = data.GetIntExtra("Mode", -1);
-                            var farmPreparationType = data.GetIntExtra("FarmPreparationID", -1);
+                            var farmPreparationId = data.GetIntExtra("FarmPreparationID", -1);
                             var amount = (decimal)data.GetDoubleExtra("FarmPreparationAmount", -9999.0);
-                            var date = data.GetLongExtra ("FarmPreparationDate", -1);
+                            var ticks = data.GetLongExtra ("FarmPreparationDate", -1);
                             // The date extra is read as ticks; without one, the current local time
                             // is used.
-                            var time = date == -1 ? DateTime.Now : new DateTime(date);
+                            var date = ticks == -1 ? DateTime.Now : new DateTime(ticks);
                             // The result is applied only when it concerns the preparation that was
                             // tapped and carries an amount.
-                            if (farmPreparationType == _selectedFarmPreparation.FarmPreparationID
+                            if (farmPreparationId == _selectedFarmPreparation.FarmPreparationID
                                 && amount > -9999m)
                             {
                                 if (mode == (int)PreparationModel.AdjustMode.Stock)
@@ -124,7 +124,7 @@ namespace NordeRex.Android
                                     // Stock mode overwrites the stored amount, while waste mode
                                     // records a separate entry and subtracts it locally.
                                     _selectedFarmPreparation.Amount = amount;
-                                    _selectedFarmPreparation.Date = time;
+                                    _selectedFarmPreparation.Date = date;
                                     // Save gets the current reachability, so it can choose whether
                                     // to sync now.
                                     _selectedFarmPreparation.Save (Reachability.IsNordeRexReachable ());
@@ -133,7 +133,7 @@ namespace NordeRex.Android
                                 {
                                     var fpWaste = FarmPreparationWaste.Create(_selectedFarmPreparation);
                                     fpWaste.Amount = amount;
-                                    fpWaste.Date = time;
+                                    fpWaste.Date = date;
                                     fpWaste.Save (Reachability.IsNordeRexReachable ());
                                     _selectedFarmPreparation.DecreaseAmountLocally(amount);
                                     Console.WriteLine("Waste saved! Amount: "+amount);

@@ -294,8 +294,8 @@ namespace NordeRex.Android
                     var diagnoseId = data.GetIntExtra("diagnoseId", -1);
                     if (diagnoseId < 0)
                         return;
-                    var diaosestep = NordeRex.Core.Shared.DAL.Model.Diagnose.GetDiagnose(diagnoseId);
-                    _diagnosePicker.SelectedDiagnose = diaosestep;
+                    var diagnose = NordeRex.Core.Shared.DAL.Model.Diagnose.GetDiagnose(diagnoseId);
+                    _diagnosePicker.SelectedDiagnose = diagnose;
                     break;
                     case FLAnimalTypePicker.RequestCode:
                     var animalTypeId = data.GetIntExtra("animalTypeId", -1);

@@ -46,13 +46,13 @@ namespace NordeRex.Android
 			var labelAnimalType = FindViewById<TextView>(Resource.Id.weighingAnimalTypeLabel);
 			var labelGender = FindViewById<TextView>(Resource.Id.weighingGenderLabel);
 			var labelWeight = FindViewById<TextView>(Resource.Id.weighingWeightLabel);
-			var labelLocationLabel = FindViewById<TextView>(Resource.Id.weighingLocationLabel);
+			var labelLocation = FindViewById<TextView>(Resource.Id.weighingLocationLabel);
 
             labelDate.Text = LanguageHelper.SharedHelper.GetText("Date");
             labelAnimalType.Text = LanguageHelper.SharedHelper.GetText("Type");
             labelGender.Text = LanguageHelper.SharedHelper.GetText("Gender");
             labelWeight.Text = LanguageHelper.SharedHelper.GetText("Weight");
-            labelLocationLabel.Text = LanguageHelper.SharedHelper.GetText("Location");
+            labelLocation.Text = LanguageHelper.SharedHelper.GetText("Location");
             buttonSave.Text = LanguageHelper.SharedHelper.GetText("Save");
 
 			// AButtonEnabled is called with false.
@@ -141,10 +141,10 @@ namespace NordeRex.Android
 				// Result of the animal type chooser: -1 means no type was returned, and then the
 				// current selection stays.
 				case FLAnimalTypePicker.RequestCode:
-					int resourceId = data.GetIntExtra("animalTypeId", -1);
-					if(resourceId >= 0)
+					int animalTypeId = data.GetIntExtra("animalTypeId", -1);
+					if(animalTypeId >= 0)
 					{
-						var animalType = NordeRex.Core.Shared.DAL.Model.AnimalType.GetAnimalType(resourceId);						
+						var animalType = NordeRex.Core.Shared.DAL.Model.AnimalType.GetAnimalType(animalTypeId);						
 						_animalTypePicker.SelectedAnimalType = animalType;
 					}
 					break;

@@ -92,22 +92,22 @@ namespace NordeRex.Android
                         // download keeps it on screen.
                         RunOnUiThread(() => { imagesLayout.RemoveAllViews(); });
 
-                        foreach (var statVM in StatisticsItems)
+                        foreach (var statisticsItem in StatisticsItems)
                         {
                             TextView tv;
                             ImageView iv;
 
                             // Items keyed "StatisticsText" carry UTF-8 text; every other item is
                             // treated as encoded image bytes.
-                            if (statVM.Title == "StatisticsText")
+                            if (statisticsItem.Title == "StatisticsText")
                             {
-                                if (statVM.ImageAsString == null)
+                                if (statisticsItem.ImageAsString == null)
                                     continue;
 
                                 // Views are created on the worker thread and only added on the UI
                                 // thread through RunOnUiThread.
                                 tv = new TextView(this);
-                                tv.Text = System.Text.UTF8Encoding.UTF8.GetString(Convert.FromBase64String(statVM.ImageAsString));
+                                tv.Text = System.Text.UTF8Encoding.UTF8.GetString(Convert.FromBase64String(statisticsItem.ImageAsString));
                                 RunOnUiThread(() => { imagesLayout.AddView(tv); });
                                 continue;
                             }
@@ -116,7 +116,7 @@ namespace NordeRex.Android
                             {
                                 // A null or undecodable image is logged and skipped, so one bad
                                 // item does not stop the rest.
-                                var stream = new MemoryStream(Convert.FromBase64String(statVM.ImageAsString));
+                                var stream = new MemoryStream(Convert.FromBase64String(statisticsItem.ImageAsString));
                                 iv = new ImageView(this);
                                 iv.SetImageDrawable(global::Android.Graphics.Drawables.Drawable.CreateFromStream(stream, null));
                                 var param2 = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent);

@@ -78,10 +78,10 @@ namespace NordeRex.Android
 				}
 				else
 				{
-					var terminationViewModel = (Termination)treatment;
+					var termination = (Termination)treatment;
 					var intent = new Intent(this, typeof(TerminationActionActivity));
-					intent.PutExtra("TerminationID", terminationViewModel.TerminationID);         
-					intent.PutExtra("TerminationGUID", terminationViewModel.TerminationGUID);         
+					intent.PutExtra("TerminationID", termination.TerminationID);         
+					intent.PutExtra("TerminationGUID", termination.TerminationGUID);         
 					this.StartActivity(intent);
 				}
 			}
@@ -174,8 +174,8 @@ namespace NordeRex.Android
 		{
 			try
 			{
-				var s = Settings.GetSettings();
-                if (EntityManager.Instance.SynchronizeData(s, true))
+				var settings = Settings.GetSettings();
+                if (EntityManager.Instance.SynchronizeData(settings, true))
 				{
 					return true;
 				}

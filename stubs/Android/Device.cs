@@ -29,8 +29,8 @@ namespace NordeRex.AndroidHost
         readonly HashSet<Activity> _resumed = new HashSet<Activity>();
         readonly List<Dialog> _dialogs = new List<Dialog>();
         readonly Assembly _app;
-        readonly string _resources;
-        readonly Type _resource;
+        readonly string _resourcesFolder;
+        readonly Type _resourceClass;
         int _busy;
 
         /// <summary>Each line the device prints: toasts, dialogs, started activities and intents, errors.</summary>
@@ -39,8 +39,8 @@ namespace NordeRex.AndroidHost
         public Device(Assembly app, string appFolder)
         {
             _app = app;
-            _resources = Path.Combine(appFolder, "Resources");
-            _resource = app.GetTypes().First(t => t.Name == "Resource" && t.GetNestedType("Layout") != null && t.Namespace == app.GetName().Name);
+            _resourcesFolder = Path.Combine(appFolder, "Resources");
+            _resourceClass = app.GetTypes().First(t => t.Name == "Resource" && t.GetNestedType("Layout") != null && t.Namespace == app.GetName().Name);
             var manifest = XDocument.Load(Path.Combine(appFolder, "Properties", "AndroidManifest.xml")).Root;
             Host.Package = new Android.Content.PM.PackageInfo
             {
@@ -188,13 +188,13 @@ namespace NordeRex.AndroidHost
         /// <summary>The name of a resource id in the app's Resource class (e.g. "Id"), or null.</summary>
         public string NameOf(string kind, int id)
         {
-            var fields = _resource.GetNestedType(kind)?.GetFields(BindingFlags.Public | BindingFlags.Static);
+            var fields = _resourceClass.GetNestedType(kind)?.GetFields(BindingFlags.Public | BindingFlags.Static);
             return fields?.FirstOrDefault(f => f.FieldType == typeof(int) && (int)f.GetValue(null) == id)?.Name;
         }
 
         public int IdOf(string kind, string name)
         {
-            var field = _resource.GetNestedType(kind)?.GetField(name, BindingFlags.Public | BindingFlags.Static);
+            var field = _resourceClass.GetNestedType(kind)?.GetField(name, BindingFlags.Public | BindingFlags.Static);
             if (field == null) throw new KeyNotFoundException("No resource " + kind + "." + name);
             return (int)field.GetValue(null);
         }
@@ -203,7 +203,7 @@ namespace NordeRex.AndroidHost
         string ResourceFile(string folder, string kind, int id)
         {
             var name = NameOf(kind, id) ?? throw new KeyNotFoundException(kind + " id " + id + " is not in the app's Resource class");
-            var dir = Path.Combine(_resources, folder);
+            var dir = Path.Combine(_resourcesFolder, folder);
             var file = Directory.Exists(dir) ? Directory.GetFiles(dir, name + ".*").FirstOrDefault() : null;
             return file ?? throw new FileNotFoundException("Missing resource " + folder + "/" + name);
         }

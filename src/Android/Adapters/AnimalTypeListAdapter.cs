@@ -95,7 +95,7 @@ namespace NordeRex.Android.Adapters
 			// row's diagnose, so a recycled row opens the details of the item it shows now.
 			if (view == null) {
 				view = _context.LayoutInflater.Inflate (Resource.Layout.listTextWithButtonAndImageItem, null);
-				view.FindViewById<ImageView> (Resource.Id.showDiagnoseDetailsBtn).Click += (e, f) => ShowDetails((int)((View)e).Tag);
+				view.FindViewById<ImageView> (Resource.Id.showDiagnoseDetailsBtn).Click += (sender, args) => ShowDetails((int)((View)sender).Tag);
 			}
 
 			view.FindViewById<TextView> (Resource.Id.diagnoseListNameEntry).Text = item.Value;

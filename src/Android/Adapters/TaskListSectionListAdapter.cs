@@ -17,7 +17,7 @@ namespace NordeRex.Android.Adapters
     /// </summary>
     public class TaskListSectionListAdapter : BaseAdapter
     {
-        private const int ITEM_VIEW_TYPE_TREATMENT = 0;
+        private const int ITEM_VIEW_TYPE_TASK = 0;
         private const int ITEM_VIEW_TYPE_SEPARATOR = 1;
         private const int ITEM_VIEW_TYPE_COUNT = 2;
 
@@ -74,7 +74,7 @@ namespace NordeRex.Android.Adapters
             if (item is string)
                 return ITEM_VIEW_TYPE_SEPARATOR;
 
-            return ITEM_VIEW_TYPE_TREATMENT;
+            return ITEM_VIEW_TYPE_TASK;
         }
 
         public override bool IsEnabled(int position)

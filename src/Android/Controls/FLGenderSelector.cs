@@ -37,7 +37,7 @@ namespace NordeRex.Android.Controls
 		/// Read once at construction, so a language change only reaches selectors created
 		/// afterwards.
 		/// </summary>
-		private readonly string _local;
+		private readonly string _locale;
 
 		public FLGenderSelector(Context context) : this(context, null) {}
 		public FLGenderSelector(Context context, IAttributeSet attrs)
@@ -49,24 +49,24 @@ namespace NordeRex.Android.Controls
 				UIHelper.ConvertDpToPixel(context, 44),
 				UIHelper.ConvertDpToPixel(context, 44)
 			);
-			int p = UIHelper.ConvertDpToPixel(context, 6);
+			int padding = UIHelper.ConvertDpToPixel(context, 6);
 
 			_femaleImage = new ImageView (context) {
 				LayoutParameters = layoutParams
 			};
-			_femaleImage.SetPadding (p, 0, p, 0);
+			_femaleImage.SetPadding (padding, 0, padding, 0);
 			
 			_maleImage = new ImageView (context) {
 				LayoutParameters = layoutParams
 			};
-			_maleImage.SetPadding (p, 0, p, 0);
+			_maleImage.SetPadding (padding, 0, padding, 0);
 
 			_hImage = new ImageView (context) {
 				LayoutParameters = layoutParams
 			};
-			_hImage.SetPadding (p, 0, p, 0);
+			_hImage.SetPadding (padding, 0, padding, 0);
 
-			_local = Settings.GetSettings ().Locale;
+			_locale = Settings.GetSettings ().Locale;
 
 			// The images must exist before this call, since UpdateImages sets a resource on each
 			// of them.
@@ -97,7 +97,7 @@ namespace NordeRex.Android.Controls
 		{
 			int femaleIcon = ImageRecourceHelper.icon_female_big;
 			int maleIcon = ImageRecourceHelper.icon_male_big;
-			int hIcon = getLocalHIcon (false);
+			int hIcon = GetLocaleHIcon (false);
 			// Each icon starts from its unselected image, so only the chosen one is swapped to its
 			// selected variant.
 			if (SelectedGender != null) {
@@ -110,7 +110,7 @@ namespace NordeRex.Android.Controls
                         maleIcon = ImageRecourceHelper.icon_male_big_selected;
                         break;
                     case 3:
-                        hIcon = getLocalHIcon(true);
+                        hIcon = GetLocaleHIcon(true);
                         break;
                 }
 			}
@@ -123,9 +123,9 @@ namespace NordeRex.Android.Controls
 		/// Only "da" gets its own pair of icons; "en" and every other locale, including null, get
 		/// the same default pair.
 		/// </summary>
-		private int getLocalHIcon(bool selected)
+		private int GetLocaleHIcon(bool selected)
 		{
-			switch (_local) {
+			switch (_locale) {
 				case "da":
 					return selected ? ImageRecourceHelper.icon_gender_h_dk_selected : ImageRecourceHelper.icon_gender_h_dk;
 				case "en":

@@ -102,12 +102,12 @@ namespace NordeRex.Android.Controls
 			_cageText.LayoutParameters = commonLayoutParams;
 			_cageText.Gravity = GravityFlags.CenterVertical;
 
-			ImageView scanerBotton = new ImageView (context);
-			scanerBotton.LayoutParameters = new LinearLayout.LayoutParams (
+			ImageView scanButton = new ImageView (context);
+			scanButton.LayoutParameters = new LinearLayout.LayoutParams (
 				UIHelper.ConvertDpToPixel (context, 42),
 				UIHelper.ConvertDpToPixel (context, 42)
 			);
-			scanerBotton.SetImageResource (ImageRecourceHelper.icon_qrcode_scan);
+			scanButton.SetImageResource (ImageRecourceHelper.icon_qrcode_scan);
 
 			// Writes the localized "All" word into every field, which raises LocationChanged three
 			// times, once per field.
@@ -116,7 +116,7 @@ namespace NordeRex.Android.Controls
 				_rowText.Text = LanguageHelper.SharedHelper.GetText ("All");
 				_cageText.Text = LanguageHelper.SharedHelper.GetText ("All");
 			};
-			scanerBotton.Click += async (e, f) => {
+			scanButton.Click += async (e, f) => {
 				MobileBarcodeScanner scanner = new MobileBarcodeScanner (context);
 				ZXing.Result result = await scanner.Scan ();
 				Location location = null;
@@ -159,7 +159,7 @@ namespace NordeRex.Android.Controls
 			AddView (_hallText);
 			AddView (_rowText);
 			AddView (_cageText);
-			AddView (scanerBotton);
+			AddView (scanButton);
 
 		}
 

@@ -128,7 +128,7 @@ namespace NordeRex.Android.Controls
 		/// </summary>
 		private bool SynchronizeTask()
 		{
-			var farm = Settings.GetSettings();
+			var settings = Settings.GetSettings();
 
 			if (!Reachability.IsNordeRexReachable())
 			{
@@ -142,7 +142,7 @@ namespace NordeRex.Android.Controls
 
 			try
 			{
-				if (EntityManager.Instance.SynchronizeData(farm, true))
+				if (EntityManager.Instance.SynchronizeData(settings, true))
 				{
 					return true;
 				}

@@ -207,8 +207,8 @@ namespace NordeRex.Android.Helpers
 			// "All".
 			string locationString = string.Format("{0}: {1}", LanguageHelper.SharedHelper.GetText("Hall"), (!location.AllHalls && location.Hall != null) && !string.IsNullOrWhiteSpace(location.Hall.Name) && location.Hall.Name != "[ALL]" ? location.Hall.Name : LanguageHelper.SharedHelper.GetText("All"));
 
-			var farm = Settings.GetSettings();
-			if (farm.UsesRows)
+			var settings = Settings.GetSettings();
+			if (settings.UsesRows)
 			{
 				string rowName = string.Empty;
 
