@@ -122,8 +122,7 @@ namespace NordeRex.Android
 				var settings = Core.Shared.DAL.Model.Settings.GetSettings();
 				// Errors are logged and reported as false, so the caller shows the failure message
 				// instead of crashing.
-				var updated = EntityManager.Instance.SynchronizeData(settings, true);
-				return updated;
+				return EntityManager.Instance.SynchronizeData(settings, true);
 			} catch (Exception e) {
 				Console.WriteLine("Download Logs failed with exception: {0}", e);
 			}

@@ -84,8 +84,7 @@ namespace NordeRex.Android
 
         List<FarmPreparation> BuildData()
         {
-            var list = FarmPreparation.GetFarmPreparations();
-            return list;
+            return FarmPreparation.GetFarmPreparations();
         }
 
         void LoadList ()

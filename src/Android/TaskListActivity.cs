@@ -64,11 +64,9 @@ namespace NordeRex.Android
 			if (task == null)
 				return;
 
-			var selectedTask = task;
-
 			var intent = new Intent(this, typeof(TaskActionActivity));
-			intent.PutExtra("TaskID", selectedTask.TaskID);
-			intent.PutExtra("TaskGUID", selectedTask.TaskGUID);
+			intent.PutExtra("TaskID", task.TaskID);
+			intent.PutExtra("TaskGUID", task.TaskGUID);
 			this.StartActivity(intent);
 		}
 

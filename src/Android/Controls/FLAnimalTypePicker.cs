@@ -101,8 +101,7 @@ namespace NordeRex.Android.Controls
 			{
 				if (value.HasValue)
 				{
-					AnimalType animalType = AnimalType.GetAnimalType(value.Value);
-					_animalType = animalType;
+					_animalType = AnimalType.GetAnimalType(value.Value);
 				}
 			}
 		}
