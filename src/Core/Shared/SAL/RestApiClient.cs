@@ -66,7 +66,10 @@ namespace NordeRex.Core.Shared.SAL
 			// Sets the calling thread to the invariant culture so that numbers and dates in the
 			// response parse the same way whatever the device locale is.
 			Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
-			var response = Client.Execute<T>(request);
+			return CheckedData(Client.Execute<T>(request));
+	    }
+	    static T CheckedData<T>(IRestResponse<T> response)
+		{
 		        // A transport or deserialization failure is checked before the status code, so it
 		        // surfaces as the inner exception.
 		        if (response.ErrorException != null)
@@ -89,17 +92,18 @@ namespace NordeRex.Core.Shared.SAL
             // and the callback is not called; otherwise the callback gets the data first.
             Client.ExecuteAsync<T>(request, response =>
             {
-                if (response.ErrorException != null)
-                    tcs.SetException(new ApplicationException("Error retrieving response.  Check inner details for more info.", response.ErrorException));
-                else if (response.StatusCode != System.Net.HttpStatusCode.Accepted
-                    && response.StatusCode != System.Net.HttpStatusCode.OK
-                    && response.StatusCode != System.Net.HttpStatusCode.Created)
-                    tcs.SetException(new System.Runtime.Remoting.ServerException("Got StatusCode: " + response.StatusCode));
-                else
+                T data;
+                try
                 {
-                    callback(response.Data);
-                    tcs.SetResult(response.Data);
+                    data = CheckedData(response);
                 }
+                catch (Exception e)
+                {
+                    tcs.SetException(e);
+                    return;
+                }
+                callback(data);
+                tcs.SetResult(data);
             });
 
             return tcs.Task;
